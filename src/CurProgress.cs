@@ -14,7 +14,7 @@ public class CurProgress : BehaviourBase
 
 	public void ShowProgress(	int curScore, 
 	                         	bool showStars, int earnedStars,
-	                       		bool showStarTargets, int[] starScoreTargets
+	                       		bool showStarTargets = false, int[] starScoreTargets = null
 	                         	)
 	{
 		scoreText.text = curScore.ToString("N0");

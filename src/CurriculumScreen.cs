@@ -1,6 +1,6 @@
 #define DEBUG
 using Ixdedor;
-using Curriculum;
+using static Curriculum;
 
 using UnityEngine;
 using UnityEngine.UI;

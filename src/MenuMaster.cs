@@ -65,7 +65,7 @@ public class MenuMaster : StaticBehaviour<MenuMaster>
         base.Update();
     }
 
-    static public void LoadMenuScreen(string newScreen, bool isBackAction, bool doScroll = true)
+    static public void LoadMenuScreen(string newScreen, bool isBackAction = false, bool doScroll = true)
     {
         // A request made mid-scroll is dropped, not queued, so a fast second tap is ignored.
         if(menuScroller.isScrolling) { DebugExtras.LogWarning("Already scrolling", null); return; }

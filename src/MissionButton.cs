@@ -12,7 +12,7 @@ public class MissionButton : BehaviourBase
     public Color curMissionColour;
     public Color lockedMissionColour;
 
-    public void ShowMission(string name, int starsEarned, int totalStars, bool isComplete, bool isAvailable)
+    public void ShowMission(string name, int starsEarned, int totalStars, bool isComplete, bool isAvailable = true)
     {
         nameLabel.text = name;
         starsLabel.text = starsEarned.ToString();

@@ -1,0 +1,7 @@
+public enum AvatarName
+{
+    Ruby,
+    Max,
+    Zara,
+    Leo
+}

@@ -1,0 +1,7 @@
+public enum BlastAPhone
+{
+    Horn,
+    Drum,
+    Pipes,
+    Bells
+}

@@ -1,0 +1,6 @@
+public enum Clef
+{
+    Treble,
+    Bass,
+    Alto
+}

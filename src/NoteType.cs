@@ -1,0 +1,9 @@
+public enum NoteType
+{
+    Whole,
+    DottedHalf,
+    Half,
+    DottedQuarter,
+    Quarter,
+    Eighth
+}

@@ -1,0 +1,1 @@
+public delegate void SignInResult(bool success, string userID, string error);
