@@ -95,9 +95,4 @@ public static class ExtensionMethods
         result = default(T);
         return false;
     }
-
-    public static string GetDisplayString(this string ofString)
-    {
-        return GeomancyUtil.GetDisplayString(ofString);
-    }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 public static class GeomancyUtil
 {
 
-	public static string GetDisplayString(string ofString)
+	public static string GetDisplayString(this string ofString)
 	{
 		if (ofString == null)
 		{

@@ -33,6 +33,7 @@ public class ProfileLoader : MenuScreen
     {
         Debug.Log("Profile Loader slots:" + maxProfileSlots);
         // More local players than maxProfileSlots overflows this array and throws.
+        if (buttons != null) foreach (var old in buttons) { profileCarousel.RemoveItem((RectTransform)old.transform); Destroy(old.gameObject); }
         buttons = new ProfileButton[maxProfileSlots];
 
         var curIndex = 0;

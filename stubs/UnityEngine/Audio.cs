@@ -141,6 +141,7 @@ namespace UnityEngine
             wavRate = c.frequency; generated = 0; toneAmp = 0;
         }
         public static void SetSilence() { toneAmp = 0; wav = null; }
+        internal static void Reset() { clip = null; hooked = false; SetSilence(); }
 
         static void Capture()
         {

@@ -86,21 +86,25 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        /// <summary>Throws everything away and clears static state of the given assemblies, as a fresh start of the process would.</summary>
+        /// <summary>Throws everything away and puts the given assemblies' static fields back as they were at the first call, as a fresh start of the process would.</summary>
         public static void Reset(params Assembly[] assemblies)
         {
             foreach (var root in roots.ToArray()) DestroyNow(root);
             roots.Clear(); components.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             errors.Clear(); endOfFrame = null; fixedStep = null; pendingScene = null; loadedScene = null;
-            Time.Reset(); Input.Reset(); PlayerPrefs.Reload(); Application.openedUrls.Clear();
-            foreach (var asm in assemblies)
-                foreach (var type in asm.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-                {
-                    foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                    if (type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
-                }
+            Time.Reset(); Input.Reset(); PlayerPrefs.Reload(); Application.openedUrls.Clear(); Physics2D.Unhook(); Microphone.Reset();
+            if (initialStatics == null)
+                initialStatics = assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.IsGenericTypeDefinition)
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+            foreach (var pair in initialStatics)
+            {
+                var v = pair.Value;
+                if (v is ICollection && v.GetType().GetConstructor(Type.EmptyTypes) != null) v = Activator.CreateInstance(v.GetType());
+                pair.Key.SetValue(null, v);
+            }
         }
+        static Dictionary<FieldInfo, object> initialStatics;
 
         public static IEnumerable<GameObject> AllGameObjects()
         {

@@ -1,0 +1,151 @@
+// The start: does what the engine would do for this game (builds the menu scene, registers the game scenes'
+// builders, runs frames) and takes typed commands as the player's input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class GameHost
+{
+    public const string Help = @"commands:
+  press NAME          click the button or toggle named NAME, or labelled NAME (NAME#2 for the second one)
+  type NAME TEXT      type TEXT into the input field NAME and end editing
+  slide NAME VALUE    drag the slider NAME to VALUE
+  touch [X Y] | release   touch the screen (default centre) / lift the finger
+  key KEY             press and release a key (e.g. Escape, Space)
+  mic tone HZ [AMP] | mic wav FILE | mic off   what the microphone hears
+  wait SECONDS        let time pass
+  show                what is on screen
+  urls                addresses opened with Application.OpenURL
+  quit                quit the game (PlayerPrefs are written)";
+
+    /// <summary>Builds the menu scene and runs the first frames, as the player starts.</summary>
+    public static void Start()
+    {
+        Engine.RegisterScene(MenuScene.Name, MenuScene.Build);
+        Engine.LoadScene(MenuScene.Name);
+        Engine.Run(1f);
+    }
+
+    public static string Execute(string line)
+    {
+        var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return "";
+        string arg = parts.Length > 1 ? parts[1] : null, rest = parts.Length > 2 ? parts[2] : null;
+        try
+        {
+            switch (parts[0].ToLowerInvariant())
+            {
+                case "press": return Act(Press(arg), "pressed " + arg);
+                case "type": return Act(Type(arg, rest ?? ""), "typed into " + arg);
+                case "slide": return Act(Slide(arg, float.Parse(rest, CultureInfo.InvariantCulture)), "slid " + arg);
+                case "touch":
+                    var xy = (arg + " " + rest).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    Input.BeginTouch(xy.Length == 2 ? new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)) : new Vector2(Screen.width / 2, Screen.height / 2));
+                    Engine.Step(1); return "touching";
+                case "release": Input.EndTouch(); Engine.Step(1); return "released";
+                case "key":
+                    var key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
+                    Input.PressKey(key); Engine.Step(1); Input.ReleaseKey(key); Engine.Step(1); return "key " + key;
+                case "mic":
+                    if (arg == "tone") { var p = rest.Split(' '); Microphone.SetTone(float.Parse(p[0], CultureInfo.InvariantCulture), p.Length > 1 ? float.Parse(p[1], CultureInfo.InvariantCulture) : 0.5f); }
+                    else if (arg == "wav") Microphone.SetWav(rest);
+                    else Microphone.SetSilence();
+                    return "mic " + arg;
+                case "wait": Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return "waited " + arg + "s";
+                case "show": return Show();
+                case "urls": return string.Join("\n", Application.openedUrls);
+                case "help": return Help;
+                default: return "unknown command: " + parts[0] + " (try help)";
+            }
+        }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is NullReferenceException || e is System.IO.IOException)
+        {
+            return "can't do that: " + e.Message;
+        }
+    }
+
+    static string Act(bool done, string what)
+    {
+        if (!done) return "nothing usable named that on screen";
+        Engine.Run(0.6f);
+        return what;
+    }
+
+    // ---- input through the real UI components ----
+    static T Find<T>(string name) where T : Component
+    {
+        int index = 1, hash = name.LastIndexOf('#');
+        if (hash > 0) { index = int.Parse(name.Substring(hash + 1)); name = name.Substring(0, hash); }
+        return Engine.AllGameObjects().Where(g => g.activeInHierarchy && (g.name == name || g.name == name + "(Clone)" || string.Equals(LabelOf(g), name, StringComparison.OrdinalIgnoreCase)))
+            .Select(g => g.GetComponent<T>()).Where(c => c != null).Skip(index - 1).FirstOrDefault();
+    }
+
+    static string LabelOf(GameObject g)
+    {
+        var label = g.GetComponentInChildren<Text>();
+        return label != null ? label.text : null;
+    }
+
+    public static bool Press(string name)
+    {
+        var button = Find<Button>(name);
+        if (button != null) return button.Click();
+        var toggle = Find<Toggle>(name);
+        return toggle != null && toggle.Click();
+    }
+
+    public static bool Type(string name, string text)
+    {
+        var field = Find<InputField>(name);
+        return field != null && field.Type(text);
+    }
+
+    public static bool Slide(string name, float value)
+    {
+        var slider = Find<Slider>(name);
+        return slider != null && slider.Drag(value);
+    }
+
+    // ---- what is on screen ----
+    public static string Show()
+    {
+        var sb = new StringBuilder("== " + Engine.loadedScene + " ==\n");
+        foreach (var root in Engine.AllGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
+            Describe(root.transform, 0, sb);
+        return sb.ToString().TrimEnd();
+    }
+
+    static void Describe(Transform t, int depth, StringBuilder sb)
+    {
+        var rect = t as RectTransform;
+        if (!t.gameObject.activeInHierarchy || rect != null && (rect.anchorMin.x >= 0.99f || rect.anchorMax.x <= 0.01f)) return;
+        var go = t.gameObject;
+        string line = null;
+        var button = go.GetComponent<Button>();
+        var toggle = go.GetComponent<Toggle>();
+        var field = go.GetComponent<InputField>();
+        var slider = go.GetComponent<Slider>();
+        var text = go.GetComponent<Text>();
+        var image = go.GetComponent<Image>();
+        var screen = go.GetComponent<MenuScreen>();
+        if (screen != null) line = "# " + go.name;
+        else if (button != null) line = "[" + go.name + "]" + (button.interactable ? "" : " (disabled)");
+        else if (toggle != null) line = (toggle.isOn ? "(x) " : "( ) ") + go.name;
+        else if (field != null) { line = go.name + ": \"" + field.text + "\"" + (field.isFocused ? " (typing)" : ""); }
+        else if (slider != null) line = go.name + ": " + slider.value.ToString("0.##", CultureInfo.InvariantCulture);
+        else if (text != null && text.enabled && !string.IsNullOrEmpty(text.text) && t.parent?.GetComponent<InputField>() == null)
+            line = go.name + ": " + text.text.Replace("\n", " / ");
+        else if (image != null && image.enabled && IsMarker(go.name)) line = "<" + go.name + ">";
+        if (line != null) sb.Append(' ', depth * 2).Append(line).Append('\n');
+        foreach (Transform child in t) Describe(child, line != null ? depth + 1 : depth, sb);
+    }
+
+    static bool IsMarker(string name)
+    {
+        return new[] { "Tick", "Arrow", "Watched", "Right", "Wrong" }.Contains(name);
+    }
+}

@@ -1,0 +1,44 @@
+// The host's helpers for building scenes in code, as a scene file would lay them out.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class Ui
+{
+    public static GameObject Obj(string name, Transform parent, bool active = true, bool rect = true)
+    {
+        var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    public static T Add<T>(string name, Transform parent, bool active = true) where T : Component
+    {
+        return Obj(name, parent, active).AddComponent<T>();
+    }
+
+    public static Text Label(string name, Transform parent, string text = "")
+    {
+        var t = Add<Text>(name, parent);
+        t.text = text;
+        return t;
+    }
+
+    public static Image Img(string name, Transform parent, bool active = true)
+    {
+        var i = Add<Image>(name, parent, active);
+        i.sprite = Assets.Sprite(name);
+        return i;
+    }
+
+    public static Button Btn(string name, Transform parent, string label = null, bool active = true)
+    {
+        var b = Add<Button>(name, parent, active);
+        b.targetGraphic = b.gameObject.AddComponent<Image>();
+        if (label != null) Label("Label", b.transform, label);
+        return b;
+    }
+
+    public static T Prefab<T>(T obj) where T : UnityEngine.Object { return Engine.Prefab(obj); }
+}
