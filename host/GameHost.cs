@@ -26,6 +26,11 @@ public static class GameHost
     public static void Start()
     {
         Engine.RegisterScene(MenuScene.Name, MenuScene.Build);
+        Engine.RegisterScene(BobbleScene.Name, BobbleScene.Build);
+        Engine.RegisterScene(RhythmScene.Name, RhythmScene.Build);
+        Engine.RegisterScene(RecorderScene.Name, RecorderScene.Build);
+        status[BobbleScene.Name] = BobbleScene.Status;
+        status[RhythmScene.Name] = RhythmScene.Status;
         Engine.LoadScene(MenuScene.Name);
         Engine.Run(1f);
     }
@@ -111,9 +116,14 @@ public static class GameHost
     }
 
     // ---- what is on screen ----
+    /// <summary>Extra lines a game scene shows (its score, what is in play), by scene name.</summary>
+    static readonly Dictionary<string, Func<string>> status = new Dictionary<string, Func<string>>();
+
     public static string Show()
     {
         var sb = new StringBuilder("== " + Engine.loadedScene + " ==\n");
+        Func<string> sceneStatus;
+        if (Engine.loadedScene != null && status.TryGetValue(Engine.loadedScene, out sceneStatus)) sb.Append(sceneStatus()).Append('\n');
         foreach (var root in Engine.AllGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
             Describe(root.transform, 0, sb);
         return sb.ToString().TrimEnd();
