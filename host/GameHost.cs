@@ -20,6 +20,7 @@ public static class GameHost
   wait SECONDS        let time pass
   show                what is on screen
   urls                addresses opened with Application.OpenURL
+  close               close the web view (the video player), as the user's close does
   quit                quit the game (PlayerPrefs are written)";
 
     /// <summary>Builds the menu scene and runs the first frames, as the player starts.</summary>
@@ -63,6 +64,10 @@ public static class GameHost
                 case "wait": Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return "waited " + arg + "s";
                 case "show": return Show();
                 case "urls": return string.Join("\n", Application.openedUrls);
+                case "close":
+                    var view = UnityEngine.Object.FindObjectOfType<UniWebView>();
+                    if (view == null) return "no web view open";
+                    view.CloseByUser(); Engine.Run(0.6f); return "closed the web view";
                 case "help": return Help;
                 default: return "unknown command: " + parts[0] + " (try help)";
             }
@@ -124,6 +129,8 @@ public static class GameHost
         var sb = new StringBuilder("== " + Engine.loadedScene + " ==\n");
         Func<string> sceneStatus;
         if (Engine.loadedScene != null && status.TryGetValue(Engine.loadedScene, out sceneStatus)) sb.Append(sceneStatus()).Append('\n');
+        foreach (var view in UnityEngine.Object.FindObjectsOfType<UniWebView>())
+            sb.Append("[web view] ").Append(System.Text.RegularExpressions.Regex.Match(view.html ?? "", "src='([^']*)'").Groups[1].Value).Append('\n');
         foreach (var root in Engine.AllGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
             Describe(root.transform, 0, sb);
         return sb.ToString().TrimEnd();

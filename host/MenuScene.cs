@@ -28,6 +28,17 @@ public static class MenuScene
             instrument = i, curriculum = Assets.Get<Curriculum>("Curriculum"),
             endlessPitchInfo = Assets.Get<EndlessPitchInfo>("EndlessPitch"), endlessRhythmInfo = Assets.Get<EndlessRhythmInfo>("EndlessRhythm") }).ToArray();
         services.AddComponent<VideoMaster>();
+        services.AddComponent<ParseSaver>();
+        services.AddComponent<ParseSignIn>();
+        var stats = services.AddComponent<ParseStatTracker>();
+        stats._eventStats = new[] { ("RainbowBobbleEarned", 1), ("BombBobbleEarned", 1), ("DrillBobbleEarned", 1), ("StarEarned", 50),
+            ("AllStarsEarned", 1), ("AllTunesRecorded", 1), ("SpikeJumped", 100), ("NoteJumped", 500), ("TuneShared", 1) }
+            .Select(e => new StatTracker.EventStat { eventName = e.Item1, achievements = new[] { new StatTracker.EventStat.EventAchievementThresholdInfo {
+                achievementID = "ach_" + e.Item1, androidAchievementID = "ach_" + e.Item1, atOccurances = e.Item2 } } }).ToArray();
+        stats._valueStats = new[] { ("StarsEarned", 10f), ("EasyPitchScore", 5000f), ("HardPitchScore", 5000f),
+            ("EasyRhythmScore", 5000f), ("MediumRhythmScore", 5000f), ("HardRhythmScore", 5000f) }
+            .Select(v => new StatTracker.ValueStat { eventName = v.Item1, achievements = new[] { new StatTracker.ValueStat.ValueAchievementThresholdInfo {
+                achievementID = "ach_" + v.Item1, androidAchievementID = "ach_" + v.Item1, atStatValue = v.Item2 } } }).ToArray();
         var avatars = services.AddComponent<AvatarControl>();
         avatars.characters = Enum.GetValues(typeof(AvatarName)).Cast<AvatarName>()
             .Select(a => new AvatarSpriteInfo { avatar = a, spriteInfo = Part(a.ToString()) }).ToArray();

@@ -145,7 +145,7 @@ public class CurriculumControl : StaticBehaviour<CurriculumControl> {
 			foreach( var unit in mission.units ) {
 				if( unit == ofUnit ) {
 					return curIndex;
-				} else if( unit.GetType() == refType ) {
+				} else if( unit && unit.GetType() == refType ) {
 					curIndex++;
 				}
 			}

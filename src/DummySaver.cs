@@ -24,6 +24,7 @@ public class DummySaver : OnlineSaver
     if(pretendToBeOnline)
     {
       DebugExtras.Log("Pretending to save...done");
+      fakeDB[objToSave.id] = objToSave;
       callback(true, "FAKE SAVE");
     }
     else
@@ -36,8 +37,6 @@ public class DummySaver : OnlineSaver
     if(pretendToBeOnline)
     {
       DBObject obj;
-      // SaveObject never writes into fakeDB, so with only this class's code every query reports
-      // the key missing.
       if(fakeDB.TryGetValue(key, out obj))
       {
         callback(true, obj, "FAKE FETCH");

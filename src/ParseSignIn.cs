@@ -39,6 +39,7 @@ public class ParseSignIn : SignInControl
 					user.SaveAsync();
 				}
 
+				SetSignedIn(true, user.Username, user.ObjectId);
 				if (callback != null)
 					callback(true, user.ObjectId, string.Empty);
 
@@ -65,9 +66,11 @@ public class ParseSignIn : SignInControl
 					callback(false, string.Empty, logInTask.Exception.Message);
 
 			}
-			else if (callback != null)
+			else
 			{
-				callback(true, ParseUser.CurrentUser.ObjectId, string.Empty);
+				SetSignedIn(true, username, ParseUser.CurrentUser.ObjectId);
+				if (callback != null)
+					callback(true, ParseUser.CurrentUser.ObjectId, string.Empty);
 			}
 		});
 
@@ -80,11 +83,19 @@ public class ParseSignIn : SignInControl
 	{
 		if (ParseUser.CurrentUser != null)
 			ParseUser.LogOut();
+		SetSignedIn(false, null, null);
 	}
 
 	#endregion
 
 	#region utils
+	void SetSignedIn(bool signedIn, string username, string id)
+	{
+		isSignedIn = signedIn;
+		signedInUsername = username;
+		signedInID = id;
+	}
+
 
 	static void WaitForTaskCompleteInFrame(Task task, Action onComplete)
 	{

@@ -185,7 +185,7 @@ public class PlayerControl : StaticBehaviour<PlayerControl>
 
     public static void AddOnlinePlayer(Action<bool> successCallback)
     {
-        OnlineSaver.currentSaver.QueryObject("playerInfo",
+        OnlineSaver.currentSaver.QueryObject("PlayerInfo",
             delegate(bool success, DBObject data, string error)
             {
                 if (success && data != null)
@@ -272,10 +272,30 @@ public class PlayerControl : StaticBehaviour<PlayerControl>
         UpdateLocalPlayers();
     }
 
+    /// <summary>
+    /// Brings the stored online copy and the local profile together, keeping the best of each, and
+    /// saves the result both locally and online.
+    /// </summary>
     static void SyncCurPlayer()
     {
         DebugExtras.Assert(curPlayer.HasValue);
         DebugExtras.Assert(curPlayer.Value.isOnline);
+
+        PlayerInfo local = curPlayer.Value;
+        OnlineSaver.currentSaver.QueryObject(PlayerInfo.GetDBObject(local).id, delegate(bool success, DBObject data, string error)
+        {
+            if (success && data != null)
+            {
+                local = local.Sync(PlayerInfo.GetPlayerInfo(data));
+                PlayerInfo.UpdateDBObject(local, data);
+            }
+            else data = PlayerInfo.GetDBObject(local);
+
+            if (curPlayer.HasValue && curPlayer.Value.ID == local.ID) curPlayer = local;
+            localPlayers[local.ID] = local;
+            UpdateLocalPlayers();
+            OnlineSaver.currentSaver.SaveObject(data, (saved, saveError) => { if (!saved) DebugExtras.LogWarning(saveError); });
+        });
     }
 
     public static void UnloadCurPlayer()

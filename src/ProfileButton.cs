@@ -83,7 +83,7 @@ public class ProfileButton : BehaviourBase
         {
             foreach (var unit in mission.units)
             {
-                if (player.IsUnitComplete(unit.id))
+                if (unit && player.IsUnitComplete(unit.id))
                 {
                     starCount += unit.GetStarsEarned(player.GetUnitScore(unit.id));
                 }

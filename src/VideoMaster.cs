@@ -29,13 +29,16 @@ public class VideoMaster : StaticBehaviour<VideoMaster>
 		base.Update();
 	}
 
-	public static void PlayVideo(VideoUnit vid, System.Action onCloseCallback)
+	/// <summary>
+	/// Only one video plays at a time: a second request is dropped, its callback never runs, and
+	/// false tells the caller so.
+	/// </summary>
+	public static bool PlayVideo(VideoUnit vid, System.Action onCloseCallback)
 	{
-		// Only one video plays at a time. A second request is dropped and its callback never runs.
 		if(isPlaying)
 		{
 			DebugExtras.LogWarning("Already playing video");
-			return;
+			return false;
 		}
 
 		if(instance.debugMode)
@@ -48,6 +51,7 @@ public class VideoMaster : StaticBehaviour<VideoMaster>
 			curCallback = onCloseCallback;
 			LoadMobVideo(vid);
 		}
+		return true;
 	}
 
 	private void OnVideoClosed(string arg)
@@ -59,7 +63,10 @@ public class VideoMaster : StaticBehaviour<VideoMaster>
 
 		isPlaying = false;
 
-		if(curCallback != null) curCallback();
+		// The callback belongs to this video only, so it is cleared before it runs.
+		var callback = curCallback;
+		curCallback = null;
+		if(callback != null) callback();
 	}
 
 	private static void LoadMobVideo(VideoUnit vid)

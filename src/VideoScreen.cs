@@ -30,7 +30,7 @@ public class VideoScreen : ListScreen
         }
 
         playingVideo = clickedButton.GetComponent<VideoButton>().videoUnit;
-        VideoMaster.PlayVideo(playingVideo, OnVideoClosed);
+        if(!VideoMaster.PlayVideo(playingVideo, OnVideoClosed)) playingVideo = null;
     }
 
     private void OnVideoClosed()
