@@ -18,6 +18,7 @@ public static class GameHost
   key KEY             press and release a key (e.g. Escape, Space)
   mic tone HZ [AMP] | mic wav FILE | mic off   what the microphone hears
   wait SECONDS        let time pass
+  background | foreground   the app leaves / comes back to the screen
   show                what is on screen
   urls                addresses opened with Application.OpenURL
   close               close the web view (the video player), as the user's close does
@@ -45,7 +46,7 @@ public static class GameHost
         {
             switch (parts[0].ToLowerInvariant())
             {
-                case "press": return Act(Press(arg), "pressed " + arg);
+                case "press": arg = line.Trim().Substring(6).Trim(); return Act(Press(arg), "pressed " + arg);
                 case "type": return Act(Type(arg, rest ?? ""), "typed into " + arg);
                 case "slide": return Act(Slide(arg, float.Parse(rest, CultureInfo.InvariantCulture)), "slid " + arg);
                 case "touch":
@@ -61,6 +62,8 @@ public static class GameHost
                     else if (arg == "wav") Microphone.SetWav(rest);
                     else Microphone.SetSilence();
                     return "mic " + arg;
+                case "background": Engine.ApplicationPause(true); return "the game is in the background";
+                case "foreground": Engine.ApplicationPause(false); Engine.Step(1); return "the game is back";
                 case "wait": Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return "waited " + arg + "s";
                 case "show": return Show();
                 case "urls": return string.Join("\n", Application.openedUrls);
@@ -163,6 +166,6 @@ public static class GameHost
 
     static bool IsMarker(string name)
     {
-        return new[] { "Tick", "Arrow", "Watched", "Right", "Wrong" }.Contains(name);
+        return new[] { "Tick", "Arrow", "Watched", "RightMark", "WrongMark" }.Contains(name);
     }
 }

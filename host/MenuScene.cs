@@ -28,6 +28,7 @@ public static class MenuScene
             instrument = i, curriculum = Assets.Get<Curriculum>("Curriculum"),
             endlessPitchInfo = Assets.Get<EndlessPitchInfo>("EndlessPitch"), endlessRhythmInfo = Assets.Get<EndlessRhythmInfo>("EndlessRhythm") }).ToArray();
         services.AddComponent<VideoMaster>();
+        services.AddComponent<TimerManager>();
         services.AddComponent<ParseSaver>();
         services.AddComponent<ParseSignIn>();
         var stats = services.AddComponent<ParseStatTracker>();
@@ -35,7 +36,7 @@ public static class MenuScene
             ("AllStarsEarned", 1), ("AllTunesRecorded", 1), ("SpikeJumped", 100), ("NoteJumped", 500), ("TuneShared", 1) }
             .Select(e => new StatTracker.EventStat { eventName = e.Item1, achievements = new[] { new StatTracker.EventStat.EventAchievementThresholdInfo {
                 achievementID = "ach_" + e.Item1, androidAchievementID = "ach_" + e.Item1, atOccurances = e.Item2 } } }).ToArray();
-        stats._valueStats = new[] { ("StarsEarned", 10f), ("EasyPitchScore", 5000f), ("HardPitchScore", 5000f),
+        stats._valueStats = new[] { ("StarsEarned", 3f), ("EasyPitchScore", 5000f), ("HardPitchScore", 5000f),
             ("EasyRhythmScore", 5000f), ("MediumRhythmScore", 5000f), ("HardRhythmScore", 5000f) }
             .Select(v => new StatTracker.ValueStat { eventName = v.Item1, achievements = new[] { new StatTracker.ValueStat.ValueAchievementThresholdInfo {
                 achievementID = "ach_" + v.Item1, androidAchievementID = "ach_" + v.Item1, atStatValue = v.Item2 } } }).ToArray();
@@ -229,7 +230,7 @@ public static class MenuScene
         var popup = Add<MissionPopup>("MissionPopup", s.transform, false);
         popup.missionTitle = Label("MissionTitle", popup.transform);
         popup.listOwner = (RectTransform)Obj("Units", popup.transform).transform;
-        popup.backButton = Btn("PopupBack", popup.transform);
+        popup.backButton = Btn("PopupBack", popup.listOwner);
         var ub = Obj("UnitButton", null).AddComponent<UnitButton>();
         ub.gameObject.AddComponent<Image>();
         ub.gameObject.AddComponent<Button>();
@@ -250,8 +251,8 @@ public static class MenuScene
         answer.gameObject.AddComponent<Image>();
         answer.gameObject.AddComponent<Button>();
         answer.answerText = Label("Text", answer.transform);
-        answer.rightMark = Img("Right", answer.transform, false);
-        answer.wrongMark = Img("Wrong", answer.transform, false);
+        answer.rightMark = Img("RightMark", answer.transform);
+        answer.wrongMark = Img("WrongMark", answer.transform);
         quiz.quizAnswerPrefab = Prefab(answer);
         popup.videoQuiz = quiz;
         s.missionPopup = popup;

@@ -203,17 +203,12 @@ public class NoteDetector : BehaviourBase {
 	public void OnVolumeEvent( string signalFloorString ) {
 		string[] messageComponents = signalFloorString.Split( ',' );
 
-		// Maps a level of -98 to 0 and 0 to 1; for example -49 gives 0.5.
-		float signalLevel = Mathf.Abs(  ( 98f + float.Parse( messageComponents[0] ) ) / 98f );
-		float signalFloor = Mathf.Abs(  ( 98f + float.Parse( messageComponents[1] ) ) / 98f );
-
-		OnVolumeEvent( signalLevel, signalFloor );
+		OnVolumeEvent( float.Parse( messageComponents[0] ), float.Parse( messageComponents[1] ) );
 	}
 
 
 	/// <summary>
-	/// The string overload already normalises its values, so they are normalised a second time on
-	/// that path.
+	/// Maps a level of -98 dB to 0 and 0 dB to 1; for example -49 gives 0.5.
 	/// </summary>
 	public void OnVolumeEvent( float signalLevel, float signalFloor ) {
 

@@ -38,6 +38,7 @@ public struct OctavedNote
 	/// </summary>
 	public static OctavedNote TransposeBySemitones(OctavedNote a, int transposeAmount)
 	{
+		if (a.value == NoteValue.NONE) return a;
 		int semitones = NoteUtil.GetSemitonesFromC(a.value);
 		semitones += transposeAmount;
 		if (a.octave < 0)

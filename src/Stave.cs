@@ -40,9 +40,8 @@ public class Stave : BehaviourBase
             Destroy(curLine.gameObject);
         }
         extraLines.Clear();
-        // The enum value 3 is treated as C. Subtracting 3 and wrapping gives 0 to 11 semitones
-        // above C in the octave.
-        int semisFromC4 = (int)noteValue - 3;
+        // NoteUtil gives 0 to 11 semitones above C in the octave (the enum numbers are not semitones).
+        int semisFromC4 = NoteUtil.GetSemitonesFromC(noteValue);
         if (semisFromC4 < 0)
         {
             semisFromC4 += 12;

@@ -25,6 +25,13 @@ public abstract class GameTest : IDisposable
 
     protected string Screen { get { return GameHost.Show(); } }
 
+    /// <summary>Makes a profile through the setup screens and lands on the main menu.</summary>
+    protected void NewProfile(string name, string instrument = "Flute")
+    {
+        Do("press ProfileSlot", "press NewPlayer", "type NameField " + name, "press " + instrument,
+           "press NameOK", "press Zara", "press AvatarOK", "press Drum", "press BuddyOK", "press ConfirmOK");
+    }
+
     protected void Do(params string[] commands)
     {
         foreach (var c in commands) Assert.DoesNotContain("nothing usable", GameHost.Execute(c));

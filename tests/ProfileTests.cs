@@ -5,12 +5,6 @@ using Xunit;
 
 public class ProfileTests : GameTest
 {
-    void NewProfile(string name, string instrument = "Flute")
-    {
-        Do("press ProfileSlot", "press NewPlayer", "type NameField " + name, "press " + instrument,
-           "press NameOK", "press Zara", "press AvatarOK", "press Drum", "press BuddyOK", "press ConfirmOK");
-    }
-
     static int Count(string screen, string what) { return screen.Split('\n').Count(l => l.Trim() == what); }
 
     [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the Android Java tuner plug-in com.galviRix.DaTunerPlugin that DaTunerTalker drives: it keeps the
 // audio it is sent, analyses a frame every hop (fftSize * decimation / oversampling samples) for its level in dBFS
-// and its pitch (NWaves YIN, refined to a fraction of a sample), and queues one result per frame for PollResults.
+// and its pitch (NWaves YIN, refined to a fraction of a sample), and queues one result per frame for PollResults; a
+// pitch counts only when the frame before agrees with it within selectivityInCents, so a change of note isn't misheard.
 using System;
 using System.Collections.Generic;
 using NWaves.Features;
@@ -15,11 +16,13 @@ public class DaTunerPlugin
     int sampleRate, step, hop, sinceFrame, filled, maxQueued;
     float[] frame, decimated;
     float thresholdDb = -48.5f;
-    double noiseFloorDb;
+    double noiseFloorDb, lastHz;
+    int selectivityCents;
 
     public void Init(string objectName, int sampleRate, int fftSize, int decimation, int oversampling, int averagingMs, int hpFiltFreq, int averagingMinPercent, int selectivityInCents, int useFftTrigger, int maxLatencyMs)
     {
         this.sampleRate = sampleRate;
+        selectivityCents = selectivityInCents;
         step = Math.Max(1, sampleRate / 16000);
         hop = fftSize * decimation / oversampling;
         // Two periods of the lowest pitch, as YIN needs.
@@ -81,8 +84,9 @@ public class DaTunerPlugin
         r[THRESHOLD] = thresholdDb;
         r[FLOOR] = noiseFloorDb;
         r[ACTIVE] = db > thresholdDb ? 1 : 0;
-        double hz = FindPitch();
-        if (hz > 0)
+        double hz = FindPitch(), prevHz = lastHz;
+        lastHz = hz;
+        if (hz > 0 && prevHz > 0 && Math.Abs(1200 * Math.Log2(hz / prevHz)) <= selectivityCents)
         {
             double semis = 12 * Math.Log2(hz / 440.0);
             int near = (int)Math.Round(semis);

@@ -1,6 +1,7 @@
 // Stand-in for the Android share plug-in's Java class SendMessage (reached through the engine's
 // AndroidJavaObject by the class name's last segment): instead of an e-mail intent, the attachment
 // is written to an "outbox" folder under Application.persistentDataPath and the subject printed.
+using System;
 using System.IO;
 using UnityEngine;
 
@@ -12,6 +13,6 @@ public class SendMessage
         Directory.CreateDirectory(outbox);
         string path = Path.Combine(outbox, fileName);
         File.WriteAllBytes(path, attachment);
-        Debug.Log("Share message \"" + subject + "\" with " + mimeType + " attachment " + path);
+        Console.WriteLine("[share] \"" + subject + "\" with " + mimeType + " attachment " + path);
     }
 }

@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine's audio: AudioClip holds real samples, AudioSource keeps its play state and position
-// as simulated time passes (no sound device), Microphone is a device stand-in fed by the host (a tone, a WAV
-// file, or silence). AudioDecoder (not Unity's) reads WAV, MP3 (NLayer) and Ogg (NVorbis) for WWW and Resources.
+// Stand-in for UnityEngine's audio: AudioClip holds real samples, AudioSource plays them as simulated time
+// passes (rendered each frame through the audio filters; no sound device), Microphone is a device stand-in fed
+// by the host (a tone, a WAV file, or silence). AudioDecoder (not Unity's) reads WAV, MP3 (NLayer) and Ogg (NVorbis) for WWW and Resources.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,11 +13,14 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         internal float[] data = new float[0];
+        internal Action<AudioClip> loader;
+        bool ready;
         public int samples { get; private set; }
         public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
-        public bool isReadyToPlay { get; internal set; }
+        /// <summary>False until a clip from WWW has its download decoded (done when first asked after the download ends).</summary>
+        public bool isReadyToPlay { get { if (!ready && loader != null) loader(this); return ready; } internal set { ready = value; } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) { return Create(name, lengthSamples, channels, frequency, false, stream); }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
@@ -33,6 +36,7 @@ namespace UnityEngine
             samples = channels > 0 ? interleaved.Length / channels : 0;
         }
 
+        /// <summary>Reads interleaved samples from a sample offset, wrapping round at the end as Unity does.</summary>
         public bool GetData(float[] buffer, int offsetSamples)
         {
             if (data.Length == 0) return false;
@@ -49,46 +53,37 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// Plays its clip as simulated time passes: each frame the playing sources are rendered at the output rate,
+    /// through the OnAudioFilterRead of the enabled behaviours on their own object, mixed, and the mix goes
+    /// through those on the listener's object (the main camera). Play starts at the current position (0 after
+    /// Stop or the end), so a Pause then Play resumes.
+    /// </summary>
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f, pitch = 1f;
-        public bool loop, mute, playOnAwake = true;
+        public bool loop, playOnAwake = true;
         public bool isPlaying { get; private set; }
         double position;
-        bool hooked;
+        static double owed;
 
-        public float time { get { return (float)position; } set { position = value; } }
         public int timeSamples
         {
-            get { return clip != null ? (int)(position * clip.frequency) : 0; }
-            set { position = clip != null && clip.frequency > 0 ? (double)value / clip.frequency : 0; }
+            get { return clip ? (int)position : 0; }
+            set { position = Math.Max(0, value); }
         }
 
-        internal override void OnEngineAwake() { if (playOnAwake && clip != null) Play(); }
-        internal override void OnEngineDestroy() { Engine.endOfFrame -= Advance; }
+        internal override void OnEngineAwake() { if (playOnAwake && clip) Play(); }
 
         public void Play()
         {
-            position = 0;
-            isPlaying = clip != null;
-            if (!hooked) { Engine.endOfFrame += Advance; hooked = true; }
+            isPlaying = clip;
+            Engine.endOfFrame -= Render;
+            Engine.endOfFrame += Render;
         }
         public void Stop() { isPlaying = false; position = 0; }
         public void Pause() { isPlaying = false; }
-        public void UnPause() { isPlaying = clip != null; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
-
-        void Advance()
-        {
-            if (!isPlaying || destroyed || clip == null || !gameObject.activeInHierarchy) return;
-            position += Time.deltaTime * pitch;
-            if (position >= clip.length)
-            {
-                if (loop && clip.length > 0) position %= clip.length;
-                else { isPlaying = false; position = 0; }
-            }
-        }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
         {
@@ -98,6 +93,56 @@ namespace UnityEngine
             source.clip = clip;
             source.Play();
             Destroy(go, clip != null ? clip.length : 0f);
+        }
+
+        // ---- host API (not Unity's): the output ----
+        public const int outputRate = 44100;
+        /// <summary>What the listener heard in the last frame: interleaved stereo at outputRate.</summary>
+        public static float[] heard { get; private set; } = new float[0];
+
+        static void Render()
+        {
+            owed += Time.deltaTime * outputRate;
+            int frames = (int)owed;
+            owed -= frames;
+            var mix = new float[frames * 2];
+            foreach (var source in Engine.components.OfType<AudioSource>().ToList())
+            {
+                if (!source.isPlaying || source.destroyed || !source.isActiveAndEnabled) continue;
+                if (!source.clip || !source.clip.isReadyToPlay) { source.isPlaying = false; continue; }
+                var buffer = source.Read(frames);
+                Filter(source.gameObject, buffer);
+                for (int i = 0; i < mix.Length; i++) mix[i] += buffer[i];
+            }
+            var listener = Camera.main;
+            if (listener) Filter(listener.gameObject, mix);
+            heard = mix;
+        }
+
+        float[] Read(int frames)
+        {
+            var c = clip;
+            var buffer = new float[frames * 2];
+            double step = (double)c.frequency / outputRate * pitch;
+            for (int i = 0; i < frames && isPlaying; i++, position += step)
+            {
+                if (position >= c.samples)
+                {
+                    if (loop && c.samples > 0) position %= c.samples;
+                    else { Stop(); break; }
+                }
+                int at = (int)position * c.channels;
+                buffer[2 * i] = c.data[at] * volume;
+                buffer[2 * i + 1] = c.data[at + Math.Min(1, c.channels - 1)] * volume;
+            }
+            if (isPlaying && position >= c.samples) { if (loop) position %= c.samples; else Stop(); }
+            return buffer;
+        }
+
+        static void Filter(GameObject go, float[] samples)
+        {
+            foreach (var mb in go.GetComponents<MonoBehaviour>())
+                if (mb.live && Engine.FindMethod(mb.GetType(), "OnAudioFilterRead") != null) Engine.Message(mb, "OnAudioFilterRead", samples, 2);
         }
     }
 
@@ -122,7 +167,7 @@ namespace UnityEngine
             return clip;
         }
         public static void End(string deviceName) { clip = null; }
-        public static bool IsRecording(string deviceName) { return clip != null; }
+        public static bool IsRecording(string deviceName) { return clip != null && (looping || position < clip.samples); }
         public static int GetPosition(string deviceName) { return clip != null ? (int)position % Math.Max(1, clip.samples) : 0; }
         public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
 

@@ -86,6 +86,12 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
+        /// <summary>The app goes to the background (paused) or comes back: OnApplicationPause to every live behaviour.</summary>
+        public static void ApplicationPause(bool paused)
+        {
+            foreach (var mb in LiveBehaviours()) Message(mb, "OnApplicationPause", paused);
+        }
+
         /// <summary>Throws everything away and puts the given assemblies' static fields back as they were at the first call, as a fresh start of the process would.</summary>
         public static void Reset(params Assembly[] assemblies)
         {

@@ -149,6 +149,15 @@ namespace UnityEngine
             get { foreach (var c in FindObjectsOfType<Camera>()) if (c.CompareTag("MainCamera") && c.enabled) return c; return null; }
         }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
+        internal override void OnEngineAwake() { Engine.endOfFrame += Render; }
+        internal override void OnEngineDestroy() { Engine.endOfFrame -= Render; }
+        /// <summary>Renders as the frame ends: image effects on its object get OnRenderImage(source, dest = the screen).</summary>
+        void Render()
+        {
+            if (!isActiveAndEnabled) return;
+            foreach (var mb in GetComponents<MonoBehaviour>())
+                if (mb.live) Engine.Message(mb, "OnRenderImage", new RenderTexture(Screen.width, Screen.height, 24), null);
+        }
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {

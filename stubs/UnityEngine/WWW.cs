@@ -1,8 +1,8 @@
-// Stand-in for UnityEngine.WWW and WWWForm: file:// and http(s):// downloads (HttpClient), POST form data,
-// textures from PNG and audio clips decoded from WAV, MP3 and Ogg. Requests to the tune-data host go to the
-// address in the TUNE_DATA_URL setting (default: the local tune-data server stand-in).
+// Stand-in for UnityEngine.WWW: file:// and http(s):// downloads (HttpClient), POST data, textures from PNG and
+// audio clips decoded from WAV, MP3 and Ogg. Requests to the tune-data host go to the address in the
+// TUNE_DATA_URL setting (default: the local tune-data server stand-in). Time here is simulated, so a poll of
+// isDone waits for the download to end: it ends within the frame, and runs repeat.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -10,28 +10,21 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public sealed class WWWForm
-    {
-        readonly List<string> fields = new List<string>();
-        public void AddField(string name, string value) { fields.Add(Uri.EscapeDataString(name) + "=" + Uri.EscapeDataString(value)); }
-        public byte[] data { get { return Encoding.ASCII.GetBytes(string.Join("&", fields)); } }
-    }
-
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         const string TuneHost = "https://api.host.example/";
-        static readonly HttpClient http = new HttpClient();
+        static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<byte[]> task;
         string failure;
-        AudioClip pendingClip;
+        AudioClip clip;
+        AudioType clipType;
 
         public static string TuneDataUrl
         {
             get { var u = Environment.GetEnvironmentVariable("TUNE_DATA_URL"); return string.IsNullOrEmpty(u) ? "http://127.0.0.1:8765/" : u; }
         }
 
-        public WWW(string url) : this(url, (byte[])null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data) { }
+        public WWW(string url) : this(url, null) { }
         public WWW(string url, byte[] postData)
         {
             this.url = url;
@@ -43,8 +36,7 @@ namespace UnityEngine
         {
             try
             {
-                if (url.StartsWith("file:"))
-                    return File.ReadAllBytes(new Uri(url).LocalPath);
+                if (url.StartsWith("file://")) return File.ReadAllBytes(Uri.UnescapeDataString(url.Substring(7)));
                 HttpResponseMessage response;
                 if (postData != null)
                 {
@@ -61,39 +53,36 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { if (task.IsCompleted) FillClip(); return task.IsCompleted; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public int bytesDownloaded { get { return bytes.Length; } }
+        public bool isDone { get { task.Wait(TimeSpan.FromSeconds(30)); return task.IsCompleted; } }
         public string error { get { return isDone ? failure : null; } }
-        public byte[] bytes { get { return isDone ? task.Result : new byte[0]; } }
+        byte[] bytes { get { return isDone ? task.Result : new byte[0]; } }
+        public int bytesDownloaded { get { return bytes.Length; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { var t = new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(url) }; t.LoadImage(bytes); return t; } }
         public Texture2D textureNonReadable { get { return texture; } }
         public AudioClip audioClip { get { return GetAudioClip(true); } }
 
         public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false); }
-        public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD, stream, AudioDecoder.TypeOf(new Uri(url, UriKind.RelativeOrAbsolute).IsAbsoluteUri ? new Uri(url).AbsolutePath : url)); }
+        public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD, stream, AudioDecoder.TypeOf(url.Split('?')[0])); }
+        /// <summary>The clip at once; it fills in (isReadyToPlay) when the download has ended, when first asked.</summary>
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
-            pendingClip = new AudioClip { name = Path.GetFileNameWithoutExtension(url) };
+            if (clip == null || clipType != audioType) clip = new AudioClip { name = Path.GetFileNameWithoutExtension(url.Split('?')[0]), loader = FillClip };
             clipType = audioType;
-            isDone.ToString();
-            return pendingClip;
+            return clip;
         }
-        AudioType clipType;
 
-        void FillClip()
+        void FillClip(AudioClip target)
         {
-            if (pendingClip == null || pendingClip.isReadyToPlay || failure != null) return;
+            if (!isDone || failure != null) return;
+            target.loader = null;
             try
             {
-                var decoded = AudioDecoder.Decode(task.Result, pendingClip.name, clipType);
-                pendingClip.Fill(decoded.data, decoded.channels, decoded.frequency);
-                pendingClip.isReadyToPlay = true;
+                var decoded = AudioDecoder.Decode(task.Result, target.name, clipType);
+                target.Fill(decoded.data, decoded.channels, decoded.frequency);
+                target.isReadyToPlay = true;
             }
             catch (Exception e) { failure = "Cannot decode audio: " + e.Message; }
         }
-
-        public void Dispose() { }
     }
 }
