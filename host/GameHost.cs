@@ -160,6 +160,7 @@ public static class GameHost
         else if (text != null && text.enabled && !string.IsNullOrEmpty(text.text) && t.parent?.GetComponent<InputField>() == null)
             line = go.name + ": " + text.text.Replace("\n", " / ");
         else if (image != null && image.enabled && IsMarker(go.name)) line = "<" + go.name + ">";
+        else if (image != null && image.enabled && go.name.StartsWith("Note") && image.sprite != null) line = "<" + image.sprite.name + ">";
         if (line != null) sb.Append(' ', depth * 2).Append(line).Append('\n');
         foreach (Transform child in t) Describe(child, line != null ? depth + 1 : depth, sb);
     }
