@@ -20,6 +20,7 @@ public static class GameHost
   wait SECONDS        let time pass
   background | foreground   the app leaves / comes back to the screen
   show                what is on screen
+  scene NAME          load a scene directly (e.g. recordtest, the recorder's test screen)
   urls                addresses opened with Application.OpenURL
   close               close the web view (the video player), as the user's close does
   quit                quit the game (PlayerPrefs are written)";
@@ -31,8 +32,11 @@ public static class GameHost
         Engine.RegisterScene(BobbleScene.Name, BobbleScene.Build);
         Engine.RegisterScene(RhythmScene.Name, RhythmScene.Build);
         Engine.RegisterScene(RecorderScene.Name, RecorderScene.Build);
+        Engine.RegisterScene(RecorderScene.TestName, RecorderScene.BuildRecordTest);
+        TuneServer.Start(WWW.TuneDataUrl);
         status[BobbleScene.Name] = BobbleScene.Status;
         status[RhythmScene.Name] = RhythmScene.Status;
+        status[RecorderScene.Name] = status[RecorderScene.TestName] = RecorderScene.Status;
         Engine.LoadScene(MenuScene.Name);
         Engine.Run(1f);
     }
@@ -66,6 +70,7 @@ public static class GameHost
                 case "foreground": Engine.ApplicationPause(false); Engine.Step(1); return "the game is back";
                 case "wait": Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return "waited " + arg + "s";
                 case "show": return Show();
+                case "scene": Engine.LoadScene(arg); Engine.Run(1f); return "loaded " + arg;
                 case "urls": return string.Join("\n", Application.openedUrls);
                 case "close":
                     var view = UnityEngine.Object.FindObjectOfType<UniWebView>();

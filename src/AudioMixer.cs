@@ -63,10 +63,12 @@ public static class AudioMixer
                 int numSamples = resampler.ResamplePrepare(samples, src.channels, out preBuffer, out preBufferOffset);
 
                 DebugExtras.Log("Getting " + numSamples + " samples from audioclip starting at " + preBufferOffset);
-                src.GetData(preBuffer, preBufferOffset);
+                float[] clipSamples = new float[numSamples * src.channels];
+                src.GetData(clipSamples, 0);
+                System.Array.Copy(clipSamples, 0, preBuffer, preBufferOffset, clipSamples.Length);
 
                 srcSamples = new float[samples * src.channels];
-                resampler.ResampleOut(srcSamples, 0, preBuffer.Length / src.channels, samples, src.channels);
+                resampler.ResampleOut(srcSamples, 0, numSamples, samples, src.channels);
 
             }
             else

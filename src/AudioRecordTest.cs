@@ -79,7 +79,8 @@ public class AudioRecordTest : BehaviourBase
 	private void RecordingFinished()
 	{
 		record.GetComponentInChildren<Text>().text = "record";
-		AudioClip clip = recorder.StopRecording();
+		// A copy: the recorder destroys its take when the next recording starts.
+		AudioClip clip = Instantiate(recorder.StopRecording());
 		curState.text = "recorded clip of length: " + clip.length + "s";
 		AddClip( clip );
 	}

@@ -93,6 +93,7 @@ public class BackgroundAudio : BehaviourBase
 					else
 					{
 						//Switch sources
+						if (!nextSource) { nextSource = gameObject.AddComponent<AudioSource>(); nextSource.clip = pad; nextSource.Play(); }
 						Destroy (curSource);
 						curSource = nextSource;
 						nextSource = null;
@@ -185,7 +186,7 @@ public class BackgroundAudio : BehaviourBase
 				string downloadFileName = Application.dataPath + "/Audio/PitchMusic/" + fName + dataExt;
 				DebugExtras.Log(downloadFileName);
 
-				WWW www = new WWW(downloadFileName);
+				WWW www = new WWW("file://" + downloadFileName);
 				DebugExtras.Log(www.url);
 				// The streamed clip may not be ready yet; Update waits on isReadyToPlay.
 				clip = www.GetAudioClip(false, false ); //has to be false to enable streaming

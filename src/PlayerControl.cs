@@ -536,8 +536,6 @@ public class PlayerControl : StaticBehaviour<PlayerControl>
     public static void AddSongRecording(TuneUnit tune, RecordingInfo recordingInfo)
     {
         DebugExtras.Assert(curPlayer.HasValue);
-        // UnitComplete runs first and saves the roster. The recording set below is not followed by
-        // a save.
         UnitComplete(tune);
 
         // This check must run before SetRecording, or the first recording would never count as
@@ -545,9 +543,11 @@ public class PlayerControl : StaticBehaviour<PlayerControl>
         bool firstTimeRecording = !HasSongBeenRecorded(tune);
 
         recordingInfo.Save();
-        // The returned struct is discarded. The change only shows through the recordings
-        // dictionary that is shared with the original.
-        curPlayer.Value.SetRecording(tune.id, recordingInfo);
+        curPlayer = curPlayer.Value.SetRecording(tune.id, recordingInfo);
+        localPlayers[curPlayer.Value.ID] = curPlayer.Value;
+        UpdateLocalPlayers();
+        if (curPlayer.Value.isOnline)
+            SyncCurPlayer();
 
         if (firstTimeRecording)
         {

@@ -128,6 +128,7 @@ public class RecordingScreen : BehaviourBase
 			// New recordings start with player level 0.7 and reverb 0.5.
 			recordingInfo = new RecordingInfo(tune.id, 0.7f, defaultDrumStyle, 0.5f);
 		}
+		playerVolumeSlider.value = recordingInfo.playerLevel / 2;
 
 		ShowScore(recordData.GetScores());
 		sliderHolder.audio.clip = recordData.clickTrack;

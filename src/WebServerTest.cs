@@ -71,7 +71,7 @@ public class WebServerTest : MonoBehaviour
         WWW TrackData = new WWW(trackName);
         Debug.Log("Started loading track: "+ TrackData.url);
         yield return TrackData;
-        if (TrackData.bytesDownloaded > 400 || TrackData.error != string.Empty)
+        if (TrackData.bytesDownloaded > 400 && string.IsNullOrEmpty(TrackData.error))
         {
             // Copies the downloaded samples into a new clip with the same length, channels and
             // frequency; the buffer holds samples × channels floats because channel data is

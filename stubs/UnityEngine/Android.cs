@@ -67,7 +67,7 @@ namespace UnityEngine
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(null) { type = Resolve(className); }
+        public AndroidJavaClass(string className) : base((object)null) { type = Resolve(className); }
     }
 
     public static class AndroidJNIHelper

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's audio: AudioClip holds real samples, AudioSource plays them as simulated time
 // passes (rendered each frame through the audio filters; no sound device), Microphone is a device stand-in fed
-// by the host (a tone, a WAV file, or silence). AudioDecoder (not Unity's) reads WAV, MP3 (NLayer) and Ogg (NVorbis) for WWW and Resources.
+// by the host (a tone, a WAV file, or silence). AudioDecoder (not Unity's) reads WAV, MP3 (NLayer) and Ogg
+// (NVorbis) for WWW and Resources.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -360,6 +360,7 @@ namespace UnityEngine
             if (go == null)
             {
                 var copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
+                copy.NewId();
                 CopyFields(original, copy, new Dictionary<Object, Object>(), true);
                 copy.name = original.name + "(Clone)";
                 return copy;

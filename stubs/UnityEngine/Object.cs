@@ -15,7 +15,8 @@ namespace UnityEngine
     public class Object
     {
         static int nextId = 1;
-        readonly int id = nextId++;
+        int id = nextId++;
+        internal void NewId() { id = nextId++; }
         internal bool destroyed, destroyQueued;
         string _name = "";
         public virtual string name { get { return _name; } set { _name = value; } }

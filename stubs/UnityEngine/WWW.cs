@@ -64,11 +64,12 @@ namespace UnityEngine
 
         public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false); }
         public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD, stream, AudioDecoder.TypeOf(url.Split('?')[0])); }
-        /// <summary>The clip at once; it fills in (isReadyToPlay) when the download has ended, when first asked.</summary>
+        /// <summary>The clip at once: filled if the download has ended, else it fills in (isReadyToPlay) when asked after that.</summary>
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
             if (clip == null || clipType != audioType) clip = new AudioClip { name = Path.GetFileNameWithoutExtension(url.Split('?')[0]), loader = FillClip };
             clipType = audioType;
+            if (task.IsCompleted && clip.loader != null) FillClip(clip);
             return clip;
         }
 
