@@ -127,7 +127,7 @@ public class BobbleGrid : BehaviourBase
 
 		// The column is clamped into the row, but the row is not, so callers must check
 		// SlotExists.
-		int column = Mathf.Clamp((int)(posInRow / bobbleWidth), 0, rowWidth - 1);
+		int column = Mathf.Clamp(Mathf.RoundToInt(posInRow / bobbleWidth), 0, rowWidth - 1);
 		return new int[2] { row, column };
 	}
 
@@ -420,9 +420,7 @@ public class BobbleGrid : BehaviourBase
 					if (b)
 					{
 						KillLevel(b);
-						// Only leaves the column loop; a bobble in a later row can call KillLevel
-						// again.
-						break;
+						return;
 					}
 				}
 			}

@@ -292,7 +292,7 @@ public class BobbleMaster : StaticBehaviour<BobbleMaster>
 			{
 				PlayerControl.CompleteTutorial(GameType.Pitch, tutLevel);
 			}
-			ReloadLevel();
+			LoadLevel(gameMode == GameMode.Endless ? GetEndlessPitchLevel(curEndlessNotes, levelIndex) : curUnit.pitchLevels[levelIndex]);
 		}
 		else
 		{
@@ -406,11 +406,9 @@ public class BobbleMaster : StaticBehaviour<BobbleMaster>
 						s = "Failed";
 					}
 					var units = CurriculumControl.GetUnitsOfType<PitchUnit>().ToList();
-					// This finds the exercise number as the one-based position of curUnit. If the
-					// unit is not among the first Count-1 entries, the loop ends at Count-1. For
-					// the last of 4 units that gives 3, not 4.
+					// This finds the exercise number as the one-based position of curUnit.
 					int level = 0;
-					for (;level < units.Count - 1; ++level)
+					for (;level < units.Count; ++level)
 					{
 						if (units[level] == curUnit)
 						{
@@ -466,7 +464,7 @@ public class BobbleMaster : StaticBehaviour<BobbleMaster>
                     var units = CurriculumControl.GetUnitsOfType<PitchUnit>().ToList();
 
                     int level = 0;
-                    for (; level < units.Count - 1; ++level)
+                    for (; level < units.Count; ++level)
                     {
                         if (units[level] == curUnit)
                         {

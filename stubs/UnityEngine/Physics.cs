@@ -12,15 +12,13 @@ namespace UnityEngine
     public sealed class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float angularVelocity, mass = 1f, gravityScale = 1f, drag;
-        public bool isKinematic, fixedAngle;
+        public bool isKinematic;
         internal override void OnEngineAwake() { Physics2D.Hook(); }
         public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
-        public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
+        /// <summary>On a body of mass 1 (there is no gravity or drag here).</summary>
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
-            if (isKinematic) return;
-            velocity += mode == ForceMode2D.Impulse ? force / mass : force * Time.fixedDeltaTime / mass;
+            if (!isKinematic) velocity += mode == ForceMode2D.Impulse ? force : force * Time.fixedDeltaTime;
         }
     }
 
@@ -32,9 +30,8 @@ namespace UnityEngine
 
     public class Collider2D : Component
     {
-        public bool enabled = true, isTrigger;
-        public Vector2 offset;
-        internal Vector2 centre { get { return (Vector2)transform.position + offset; } }
+        public bool enabled = true;
+        internal Vector2 centre { get { return transform.position; } }
     }
     public sealed class CircleCollider2D : Collider2D
     {
@@ -49,26 +46,21 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
-        public Vector2 point, normal;
-        public Collider2D collider, otherCollider;
+        public Vector2 normal;
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
         public ContactPoint2D[] contacts { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public struct RaycastHit2D
     {
-        public Vector2 point, normal, centroid;
-        public float distance, fraction;
+        public Vector2 point;
+        public float distance;
         public Collider2D collider;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
@@ -80,40 +72,47 @@ namespace UnityEngine
 
         static IEnumerable<Collider2D> Colliders()
         {
-            return Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && !c.isTrigger);
+            return Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled);
         }
 
+        /// <summary>One fixed step: each moving body advances by velocity in short sub-steps (no tunnelling through a bobble or wall);
+        /// a circle that touches a collider while closing on it sends OnCollisionEnter2D to both. Placing (kinematic) stops it.</summary>
         static void Step()
         {
             foreach (var body in Object.FindObjectsOfType<Rigidbody2D>())
             {
                 if (body.isKinematic || body.velocity == Vector2.zero) continue;
                 var circle = body.GetComponent<CircleCollider2D>();
-                var from = body.position;
-                body.position = from + body.velocity * Time.deltaTime;
-                if (circle == null || !circle.enabled) continue;
-                foreach (var other in Colliders().ToList())
+                int steps = circle == null ? 1 : Math.Max(1, (int)Math.Ceiling(body.velocity.magnitude * Time.fixedDeltaTime / (circle.worldRadius * 0.5f)));
+                for (int s = 0; s < steps && body && !body.isKinematic; s++)
                 {
-                    if (other.gameObject == body.gameObject || !body || !circle.enabled) continue;
-                    Vector2 normal;
-                    if (!Touching(circle, other, out normal)) continue;
-                    if (Vector2.Dot(body.velocity, normal) >= 0) continue;
-                    Send(body.gameObject, other, circle, normal, body.velocity);
-                    var otherBody = other.GetComponent<Rigidbody2D>();
-                    Send(other.gameObject, circle, other, -normal, -body.velocity);
+                    body.position += body.velocity * (Time.fixedDeltaTime / steps);
+                    if (circle != null && circle.enabled) Contacts(body, circle);
                 }
             }
         }
 
-        static void Send(GameObject to, Collider2D other, Collider2D own, Vector2 normal, Vector2 relative)
+        static void Contacts(Rigidbody2D body, CircleCollider2D circle)
+        {
+            foreach (var other in Colliders().ToList())
+            {
+                if (!body || body.isKinematic || !circle || !circle.enabled) return;
+                Vector2 normal;
+                if (other.gameObject == body.gameObject || !other || !other.enabled || !Touching(circle, other, out normal)) continue;
+                var otherBody = other.GetComponent<Rigidbody2D>();
+                var relative = body.velocity - (otherBody != null && !otherBody.isKinematic ? otherBody.velocity : Vector2.zero);
+                if (Vector2.Dot(relative, normal) >= 0) continue;
+                Send(body.gameObject, other, normal);
+                Send(other.gameObject, circle, -normal);
+            }
+        }
+
+        static void Send(GameObject to, Collider2D other, Vector2 normal)
         {
             if (!to) return;
-            var collision = new Collision2D
-            {
-                collider = other, rigidbody = other.GetComponent<Rigidbody2D>(), relativeVelocity = relative,
-                contacts = new[] { new ContactPoint2D { point = own.centre, normal = normal, collider = other, otherCollider = own } }
-            };
-            foreach (var mb in to.GetComponents<MonoBehaviour>()) if (mb.isActiveAndEnabled) Engine.Message(mb, "OnCollisionEnter2D", collision);
+            var collision = new Collision2D { collider = other, contacts = new[] { new ContactPoint2D { normal = normal } } };
+            // As in Unity, disabled scripts get collision messages too.
+            foreach (var mb in to.GetComponents<MonoBehaviour>()) if (to.activeInHierarchy) Engine.Message(mb, "OnCollisionEnter2D", collision);
         }
 
         /// <summary>Whether the circle overlaps other; normal points from other towards the circle.</summary>
@@ -179,7 +178,7 @@ namespace UnityEngine
                     normal = axis == 0 ? new Vector2(-Math.Sign(direction.x), 0) : axis == 1 ? new Vector2(0, -Math.Sign(direction.y)) : -direction;
                 }
                 if (t <= distance && t < best.distance)
-                    best = new RaycastHit2D { collider = col, distance = t, centroid = origin + direction * t, point = origin + direction * t - normal * radius, normal = normal };
+                    best = new RaycastHit2D { collider = col, distance = t, point = origin + direction * t - normal * radius };
             }
             return best;
         }
