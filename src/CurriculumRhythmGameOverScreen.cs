@@ -75,10 +75,7 @@ public class CurriculumRhythmGameOverScreen : BehaviourBase
 			IList<RhythmUnit> all = CurriculumControl.GetUnitsOfType<RhythmUnit>();
 			// Standard loop pattern
 			int exerciseIndex = 0;
-			// Stops one short of the end so a current unit found at the last position still leaves
-			// exerciseIndex at most Count-1; the result is the current unit's position plus one,
-			// matching a one-based exercise number.
-			for (; exerciseIndex < all.Count-1; ++exerciseIndex) // -1, because we don't want to find element at end (after) current)
+			for (; exerciseIndex < all.Count; ++exerciseIndex)
 			{
 				if (all[exerciseIndex] == RhythmMaster.curUnit)
 				{

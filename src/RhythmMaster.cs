@@ -175,6 +175,7 @@ public class RhythmMaster : StaticBehaviour<RhythmMaster> {
     protected override void Start()
     {
         base.Start();
+        if (this != instance) return;
 
         levelIndex = 0;
         // This runs only when no player is loaded, which lets the rhythm scene be played directly

@@ -496,7 +496,7 @@ public class Runner : BehaviourBase
 
   private void TryJump(MusicalObject nextNote, float timeToNote)
   {
-    if (TryUseDownInput()) {
+    if (TryUseDownInput() && nextNote) {
       DebugExtras.Log("Jumping");
       lastDownUsed = true;
       lastUpUsed = true;

@@ -295,7 +295,7 @@ public class RunnerScorer : StaticBehaviour<RunnerScorer>
 
     foreach (int lives in livesLeftPerPhrase) 
     {
-      returnScore += lives * bonusPerLife;
+      returnScore += Mathf.Max(0, lives) * bonusPerLife;
     }
 
     return returnScore;

@@ -158,7 +158,7 @@ public class StartPauseScreen : BehaviourBase
 				// Same search as on the game-over screen, so aborted practice events use the same
 				// exercise number as completed ones.
 				int i = 0;
-				for (; i < all.Count-1; ++i) // -1, because we don't want to find element at end (after) current)
+				for (; i < all.Count; ++i)
 				{
 					if (all[i] == RhythmMaster.curUnit)
 					{

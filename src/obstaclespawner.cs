@@ -92,9 +92,7 @@ public class ObstacleSpawner : BehaviourBase {
 
         if(musicalObjects.Count > 0) {
             int nextNote = atNote + 1;
-            // Needs an object after atNote. SpawnNotesToBeat keeps the list ahead of the
-            // metronome, and the level-end rests cover the end of a level.
-            if(musicalObjects[nextNote].startTime < metronome.time) {
+            if(nextNote < musicalObjects.Count && musicalObjects[nextNote].startTime < metronome.time) {
 
                 if(musicalObjects[nextNote].musicObj.GetComponent<Rest>() != null) {
                     isRest = true;

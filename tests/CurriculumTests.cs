@@ -27,6 +27,52 @@ public class CurriculumTests : GameTest
     }
 
     [Fact]
+    public void EachUnitButtonLoadsItsGameWithTheUnit()
+    {
+        NewProfile("Go");
+        Do("press CurriculumButton", "press MissionButton", "press UnitButton");
+        Engine.Run(2f);
+        Assert.Equal("bobble", Engine.loadedScene);
+        Assert.Equal((GameMode.Curriculum, "P1"), (BobbleMaster.gameMode, BobbleMaster.curUnit.id));
+        MenuMaster.LoadMenuScene();
+        Engine.Run(2f);
+        Assert.Contains("MissionTitle: MIssION 1", Screen);
+        Do("press UnitButton#2");
+        Engine.Run(2f);
+        Assert.Equal((GameMode.Curriculum, "R1"), (RhythmMaster.gameMode, RhythmMaster.curUnit.id));
+        MenuMaster.LoadMenuScene();
+        Engine.Run(2f);
+        Do("press UnitButton#4");
+        Engine.Run(2f);
+        Assert.Equal("recorder", Engine.loadedScene);
+        Assert.Contains("Title: Hot Cross Buns", Screen);
+    }
+
+    [Fact]
+    public void GamesAndPracticeListsLoadTheirGameAtTheChosenDifficulty()
+    {
+        NewProfile("Dif");
+        Do("press GamesButton", "press EndlessRhythm", "press Hard");
+        Engine.Run(2f);
+        Assert.Equal((GameMode.Endless, 2), (RhythmMaster.gameMode, RhythmMaster.curDifficulty));
+        MenuMaster.LoadMenuScene();
+        Engine.Run(2f);
+        Do("press EndlessPitch");
+        Engine.Run(2f);
+        Assert.Equal(GameMode.Endless, BobbleMaster.gameMode);
+        MenuMaster.LoadMenuScene();
+        Engine.Run(2f);
+        Do("press PitchPracticeButton", "press ListButton#2", "press Hard");
+        Engine.Run(2f);
+        Assert.Equal((GameMode.Practice, "P2", 2), (BobbleMaster.gameMode, BobbleMaster.curUnit.id, BobbleMaster.curDifficulty));
+        MenuMaster.LoadMenuScene();
+        Engine.Run(2f);
+        Do("press Back", "press RhythmPracticeButton", "press ListButton", "press Medium");
+        Engine.Run(2f);
+        Assert.Equal((GameMode.Practice, "R1", 1), (RhythmMaster.gameMode, RhythmMaster.curUnit.id, RhythmMaster.curDifficulty));
+    }
+
+    [Fact]
     public void ProfileSlotCountsStarsFromSavedScores()
     {
         NewProfile("St");
