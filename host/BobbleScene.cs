@@ -26,13 +26,13 @@ public static class BobbleScene
         var instruments = Assets.Get<InstrumentConfig>("InstrumentConfig");
         if (bobblePrefab == null) Prefabs(noteConfig, instruments);
 
-        var cam = World("Main Camera", null, new Vector3(0, 0, -10)).AddComponent<Camera>();
+        var cam = At("Main Camera", null, new Vector3(0, 0, -10)).AddComponent<Camera>();
         cam.tag = "MainCamera";
         cam.orthographicSize = 5;
 
-        var masterObj = World("BobbleMaster", null, Vector3.zero);
+        var masterObj = At("BobbleMaster", null, Vector3.zero);
         var master = masterObj.AddComponent<BobbleMaster>();
-        World("BackgroundAudio", masterObj.transform, Vector3.zero).AddComponent<BackgroundAudio>()._pads = new BackgroundAudio.Pad[0];
+        At("BackgroundAudio", masterObj.transform, Vector3.zero).AddComponent<BackgroundAudio>()._pads = new BackgroundAudio.Pad[0];
         master.debugUnit = Assets.Get<PitchUnit>("P1");
         master.noInstrumentEndlessLevel = Assets.Get<EndlessPitchInfo>("EndlessPitch");
         master.instrumentConfig = instruments;
@@ -46,12 +46,12 @@ public static class BobbleScene
                 "Three or more bobbles of one colour together pop."),
             Setup(Row(0, Bobble.Colour.Green).Concat(Row(1, Bobble.Colour.Red)).ToArray(), "Each note has its own colour. Clear every bobble to finish the level.")
         };
-        World("TimerManager", null, Vector3.zero).AddComponent<TimerManager>();
+        At("TimerManager", null, Vector3.zero).AddComponent<TimerManager>();
 
         // The play field: walls at the sides, the grid with its top (they move down together) and the launcher below.
-        foreach (var x in new[] { -5.5f, 5.5f }) World("Wall", null, new Vector3(x, 0)).AddComponent<BoxCollider2D>().size = new Vector2(1, 12);
-        var gridObj = World("Grid", null, new Vector3(0, 4.5f));
-        World("Top", gridObj.transform, new Vector3(0, 0.5f)).AddComponent<BoxCollider2D>().size = new Vector2(12, 1);
+        foreach (var x in new[] { -5.5f, 5.5f }) At("Wall", null, new Vector3(x, 0)).AddComponent<BoxCollider2D>().size = new Vector2(1, 12);
+        var gridObj = At("Grid", null, new Vector3(0, 4.5f));
+        At("Top", gridObj.transform, new Vector3(0, 0.5f)).AddComponent<BoxCollider2D>().size = new Vector2(12, 1);
         var grid = gridObj.AddComponent<BobbleGrid>();
         grid.width = 10;
         grid.bobbleWidth = 1;
@@ -67,7 +67,7 @@ public static class BobbleScene
 
         var detector = PitchParts.Detector(null);
         var launcher = Launcher();
-        var avatar = World("Avatar", null, new Vector3(-3.5f, -4)).AddComponent<BobbleAvatar>();
+        var avatar = At("Avatar", null, new Vector3(-3.5f, -4)).AddComponent<BobbleAvatar>();
         avatar.headSprite = Spr("Head", avatar.transform, Vector3.up);
         avatar.instrumentSprite = Spr("Instrument", avatar.transform, Vector3.zero);
         avatar.headSprite.sprite = avatar.headNoPlay = avatar.headPlay = Assets.Sprite("HeadStand");
@@ -81,7 +81,7 @@ public static class BobbleScene
         score.scoreSignPrefab = scoreSignPrefab;
         grid.scorer = score;
 
-        var colourControl = World("ColourControl", null, Vector3.zero).AddComponent<ColourControl>();
+        var colourControl = At("ColourControl", null, Vector3.zero).AddComponent<ColourControl>();
         colourControl.enabled = false;
         colourControl._colourInfo = colours.Select((c, i) => new ColourControl.ColourInfo { colour = c, colourValue = colourValues[i], popTexture = new Texture2D(4, 4) { name = c + "Pop" } }).ToArray();
         colourControl.debugKeys = new[] { "q", "w", "e", "r", "t" };
@@ -95,7 +95,7 @@ public static class BobbleScene
         launcher.colourControl = colourControl;
         PitchParts.NoteDisplay(ui, detector);
 
-        var combo = World("ComboControl", null, Vector3.zero).AddComponent<ComboControl>();
+        var combo = At("ComboControl", null, Vector3.zero).AddComponent<ComboControl>();
         combo.colourControl = colourControl;
         combo.powerupPrefabs = powerupPrefabs;
         combo.launcher = launcher;
@@ -157,25 +157,25 @@ public static class BobbleScene
     // ---- the launcher ----
     static BobbleLauncher Launcher()
     {
-        var obj = World("Launcher", null, new Vector3(0, -4));
+        var obj = At("Launcher", null, new Vector3(0, -4));
         var launcher = obj.AddComponent<BobbleLauncher>();
         launcher.enabled = false;
         launcher.force = 12;
         launcher.bobblePrefab = bobblePrefab;
         launcher.arrow = Spr("Arrow", obj.transform, Vector3.zero).transform;
         launcher.arrow.localEulerAngles = new Vector3(0, 0, 90);
-        launcher.previewLineT = World("PreviewLine", launcher.arrow, Vector3.zero).transform;
+        launcher.previewLineT = At("PreviewLine", launcher.arrow, Vector3.zero).transform;
         Spr("Line", launcher.previewLineT, Vector3.zero);
         launcher.preview = true;
         launcher.centreArrowPos = Spr("Tick", obj.transform, Vector3.zero).transform;
         launcher.tickAngles = new[] { -45f, -30f, -15f, 0f, 15f, 30f, 45f };
         launcher.tickTime = 1.5f;
-        var filler = World("NoteFiller", obj.transform, Vector3.up).AddComponent<NoteFiller>();
+        var filler = At("NoteFiller", obj.transform, Vector3.up).AddComponent<NoteFiller>();
         filler.enabled = false;
         filler.fillTime = 1f;
         filler.previewFiller = filler.gameObject.AddComponent<SpriteRenderer>();
         launcher.noteFiller = filler;
-        var bap = World("BapParticles", obj.transform, Vector3.zero);
+        var bap = At("BapParticles", obj.transform, Vector3.zero);
         bap.AddComponent<MeshRenderer>();
         launcher.bapParticles = bap.AddComponent<ParticleSystem>();
         launcher.bapParticles.enableEmission = false;
@@ -190,7 +190,7 @@ public static class BobbleScene
             BobblePrefab<ExplodeyBobble>("ExplodeyBobble", Bobble.Colour.Explodey), BobblePrefab<CannonBobble>("CannonBobble", Bobble.Colour.Cannonball) };
         ((RainbowBobble)powerupPrefabs[0]).canPopColours = colours.Take(5).ToArray();
 
-        var sign = World("ScoreSign", null, Vector3.zero);
+        var sign = At("ScoreSign", null, Vector3.zero);
         sign.AddComponent<TextMesh>();
         sign.AddComponent<MeshRenderer>();
         scoreSignPrefab = Prefab(sign.AddComponent<ScoreSign>());
@@ -207,7 +207,7 @@ public static class BobbleScene
 
     static T BobblePrefab<T>(string name, Bobble.Colour colour) where T : Bobble
     {
-        var go = World(name, null, Vector3.zero);
+        var go = At(name, null, Vector3.zero);
         go.AddComponent<CircleCollider2D>().radius = 0.5f;
         var b = go.AddComponent<T>();
         b.colour = colour;
@@ -218,7 +218,7 @@ public static class BobbleScene
         b.bobbleGroupPopSize = 3;
         b.harness = Spr("Harness", go.transform, Vector3.up * 0.5f).gameObject;
         b.harness.SetActive(false);
-        var pop = World("PopEffect", go.transform, Vector3.zero);
+        var pop = At("PopEffect", go.transform, Vector3.zero);
         pop.AddComponent<MeshRenderer>();
         b.popEffect = pop.AddComponent<ParticleSystem>();
         b.popEffect.playOnAwake = false;
@@ -251,20 +251,6 @@ public static class BobbleScene
     }
 
     // ---- parts ----
-    static GameObject World(string name, Transform parent, Vector3 position)
-    {
-        var go = Obj(name, parent, true, false);
-        go.transform.localPosition = position;
-        return go;
-    }
-
-    static SpriteRenderer Spr(string name, Transform parent, Vector3 position)
-    {
-        var r = World(name, parent, position).AddComponent<SpriteRenderer>();
-        r.sprite = Assets.Sprite(name);
-        return r;
-    }
-
     static PitchLevel Tutorial(string intro)
     {
         return new PitchLevel { intro = intro, notes = new OctavedNote[2], newNotes = new OctavedNote[0], powerupBobbles = new Bobble.Colour[0], newPowerup = Bobble.Colour.NONE };

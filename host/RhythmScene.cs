@@ -13,40 +13,40 @@ public static class RhythmScene
     public static void Build()
     {
         var noteConfig = Assets.Get<NoteConfig>("NoteConfig");
-        var master = Go("RhythmMaster", null, Vector3.zero).AddComponent<RhythmMaster>();
+        var master = At("RhythmMaster", null, Vector3.zero).AddComponent<RhythmMaster>();
         master.noInstrumentEndlessInfo = Assets.Get<EndlessRhythmInfo>("EndlessRhythm");
         master.debugLevel = Assets.Get<RhythmUnit>("R1");
-        Go("TimerManager", null, Vector3.zero).AddComponent<TimerManager>();
+        At("TimerManager", null, Vector3.zero).AddComponent<TimerManager>();
 
         // The camera and the full-view collider the runner's tap ray hits.
-        var camera = Go("Main Camera", null, new Vector3(0, 1, -10)).AddComponent<Camera>();
+        var camera = At("Main Camera", null, new Vector3(0, 1, -10)).AddComponent<Camera>();
         camera.tag = "MainCamera";
-        Go("TapArea", camera.transform, new Vector3(0, 0, 10)).AddComponent<BoxCollider>().size = new Vector3(40, 20, 1);
+        At("TapArea", camera.transform, new Vector3(0, 0, 10)).AddComponent<BoxCollider>().size = new Vector3(40, 20, 1);
 
-        var scroller = Go("Scroller", null, Vector3.zero).AddComponent<Scroller>();
+        var scroller = At("Scroller", null, Vector3.zero).AddComponent<Scroller>();
         scroller.layerSpeedMultipliers = new[] { 1f, 0.6f, 0.3f };
         scroller._useKillDist = true;
         scroller._killDist = -40;
 
-        var metronomeObj = Go("Metronome", null, new Vector3(6, 4.5f, 0));
+        var metronomeObj = At("Metronome", null, new Vector3(6, 4.5f, 0));
         var beep = metronomeObj.AddComponent<AudioSource>();
         beep.playOnAwake = false;
         beep.clip = Tone("Beep", 0.05f, 1000);
         var metronome = metronomeObj.AddComponent<Metronome>();
-        metronome.toFlash = Sprite("BeatLight", metronomeObj.transform, Vector3.zero);
+        metronome.toFlash = Spr("BeatLight", metronomeObj.transform, Vector3.zero);
         metronome.useMusic = true;
-        metronome.music = Go("Music", metronomeObj.transform, Vector3.zero).AddComponent<AudioSource>();
+        metronome.music = At("Music", metronomeObj.transform, Vector3.zero).AddComponent<AudioSource>();
         metronome.music.playOnAwake = false;
         metronome.music.loop = true;
         metronome.clipsPerTempo = tempos.Select(bpm => new Metronome.TempoAudioClip { bpm = bpm, clips = new[] { Tone("Music" + bpm, 8 * 60f / bpm, 220) } }).ToArray();
 
-        var sap = Go("SuessAPhone", null, Vector3.zero).AddComponent<SuessAPhone>();
+        var sap = At("SuessAPhone", null, Vector3.zero).AddComponent<SuessAPhone>();
         sap.shuffleSounds = true;
         sap._clipsPerTempo = tempos.Select(bpm => new SuessAPhone.TempoClips { tempo = bpm, notes = new[] { NoteType.Whole, NoteType.Half, NoteType.Quarter, NoteType.Eighth }
             .Select(t => new SuessAPhone.NoteClips { noteType = t, clips = new[] { 262f, 330f, 392f }.Select(hz => Tone(t + "" + hz, MusicalObject.NoteTypeToBeats(t) * 60f / bpm, hz)).ToArray() }).ToArray() }).ToArray();
 
         // The runner, its animators and particles, and the scorer that rides with it.
-        var runnerObj = Go("Runner", null, new Vector3(-4, 0, 0));
+        var runnerObj = At("Runner", null, new Vector3(-4, 0, 0));
         var runner = runnerObj.AddComponent<Runner>();
         runner.jumpHeight = 1;
         runner.jumpTime = 0.15f;
@@ -54,11 +54,11 @@ public static class RhythmScene
         runner.swingUpTime = 0.1f;
         runner.swingDepth = 0.3f;
         runner.sap = sap;
-        Go("Body", runnerObj.transform, Vector3.zero).AddComponent<Animator>();
-        runner.headAnim = Go("Head", runnerObj.transform, new Vector3(0, 0.8f, 0)).AddComponent<Animator>();
-        runner.bapAnim = Go("Bap", runnerObj.transform, new Vector3(0.3f, 0.3f, 0)).AddComponent<Animator>();
-        runner.instrumentEffects = Go("InstrumentEffects", runnerObj.transform, new Vector3(0.3f, 0.3f, 0)).AddComponent<ParticleSystem>();
-        var playerMarker = Sprite("PlayerMarker", runnerObj.transform, new Vector3(0, -0.5f, 0)).gameObject;
+        At("Body", runnerObj.transform, Vector3.zero).AddComponent<Animator>();
+        runner.headAnim = At("Head", runnerObj.transform, new Vector3(0, 0.8f, 0)).AddComponent<Animator>();
+        runner.bapAnim = At("Bap", runnerObj.transform, new Vector3(0.3f, 0.3f, 0)).AddComponent<Animator>();
+        runner.instrumentEffects = At("InstrumentEffects", runnerObj.transform, new Vector3(0.3f, 0.3f, 0)).AddComponent<ParticleSystem>();
+        var playerMarker = Spr("PlayerMarker", runnerObj.transform, new Vector3(0, -0.5f, 0)).gameObject;
         var scorer = runnerObj.AddComponent<RunnerScorer>();
         runner.scorer = scorer;
         scorer.scoreSignHeight = 1.5f;
@@ -126,23 +126,23 @@ public static class RhythmScene
         ui.gameOverScreen = over;
 
         // The track: notes and rests spawned ahead of the runner, bar lines, clouds over the track.
-        var spawnerObj = Go("NoteSpawner", null, new Vector3(0, 0.5f, 0));
+        var spawnerObj = At("NoteSpawner", null, new Vector3(0, 0.5f, 0));
         var spawner = spawnerObj.AddComponent<ObstacleSpawner>();
         spawner.notePrefab = Prefab(Platform<Note>("Note", noteConfig, "Platform"));
         var note = spawner.notePrefab;
-        note.endSpikeRenderer = Sprite("EndSpike", note.transform, Vector3.zero);
+        note.endSpikeRenderer = Spr("EndSpike", note.transform, Vector3.zero);
         note.endSpikeRenderer.enabled = false;
         note.endSpikeSprites = Pieces("Spike");
-        note.beam = Go("BeamRoot", note.transform, new Vector3(0, 2.2f, 0), false).transform;
-        Sprite("Beam", note.beam, Vector3.zero);
-        Sprite("Shadow", note.beam, new Vector3(0, -0.05f, 0));
+        note.beam = At("BeamRoot", note.transform, new Vector3(0, 2.2f, 0), false).transform;
+        Spr("Beam", note.beam, Vector3.zero);
+        Spr("Shadow", note.beam, new Vector3(0, -0.05f, 0));
         spawner.restPrefab = Prefab(Platform<Rest>("Rest", noteConfig, "Ground"));
-        spawner.barlinePrefab = Prefab(Sprite("BarLine", null, Vector3.zero).transform);
-        spawner.barLinePos = Go("BarLinePos", spawnerObj.transform, new Vector3(0, 1, 0)).transform;
+        spawner.barlinePrefab = Prefab(Spr("BarLine", null, Vector3.zero).transform);
+        spawner.barLinePos = At("BarLinePos", spawnerObj.transform, new Vector3(0, 1, 0)).transform;
         spawner.rewindSound = Tone("Rewind", 0.5f, 440);
         spawner.message = Text3D("Message", null, new Vector3(0, 3.5f, 0)).AddComponent<RhythmMessage>();
         spawner.playerMarker = playerMarker;
-        var clouds = Go("Clouds", null, new Vector3(14, 3, 0)).AddComponent<ScrollStuffSpawn>();
+        var clouds = At("Clouds", null, new Vector3(14, 3, 0)).AddComponent<ScrollStuffSpawn>();
         clouds.scrollLayer = 1;
         clouds.sprites = new[] { Assets.Sprite("Cloud1"), Assets.Sprite("Cloud2") };
         clouds.spriteSortingLayer = "Foreground";
@@ -158,23 +158,9 @@ public static class RhythmScene
         start.noteSpawner = spawner;
     }
 
-    static GameObject Go(string name, Transform parent, Vector3 position, bool active = true)
-    {
-        var go = Obj(name, parent, active, false);
-        go.transform.localPosition = position;
-        return go;
-    }
-
-    static SpriteRenderer Sprite(string name, Transform parent, Vector3 position)
-    {
-        var r = Go(name, parent, position).AddComponent<SpriteRenderer>();
-        r.sprite = Assets.Sprite(name);
-        return r;
-    }
-
     static GameObject Text3D(string name, Transform parent, Vector3 position, bool active = true)
     {
-        var go = Go(name, parent, position, active);
+        var go = At(name, parent, position, active);
         go.AddComponent<MeshRenderer>();
         go.AddComponent<TextMesh>();
         return go;
@@ -182,13 +168,13 @@ public static class RhythmScene
 
     static T Platform<T>(string name, NoteConfig config, string ground) where T : MusicalObject
     {
-        var o = Go(name, null, Vector3.zero).AddComponent<T>();
+        var o = At(name, null, Vector3.zero).AddComponent<T>();
         o.noteConfig = config;
-        o.noteRenderer = Sprite(name + "Sprite", o.transform, new Vector3(0, 1.5f, 0));
+        o.noteRenderer = Spr(name + "Sprite", o.transform, new Vector3(0, 1.5f, 0));
         o.highlightNoteColour = new Color(1, 0.9f, 0.2f);
-        o.worldRenderer = Sprite(ground, o.transform, Vector3.zero);
+        o.worldRenderer = Spr(ground, o.transform, Vector3.zero);
         o.worldSprites = Pieces(ground);
-        o.noteEndMarker = Go("EndMarker", o.transform, Vector3.zero).transform;
+        o.noteEndMarker = At("EndMarker", o.transform, Vector3.zero).transform;
         return o;
     }
 

@@ -40,5 +40,20 @@ static class Ui
         return b;
     }
 
+    /// <summary>A world (non-UI) object at a local position.</summary>
+    public static GameObject At(string name, Transform parent, Vector3 position, bool active = true)
+    {
+        var go = Obj(name, parent, active, false);
+        go.transform.localPosition = position;
+        return go;
+    }
+
+    public static SpriteRenderer Spr(string name, Transform parent, Vector3 position)
+    {
+        var r = At(name, parent, position).AddComponent<SpriteRenderer>();
+        r.sprite = Assets.Sprite(name);
+        return r;
+    }
+
     public static T Prefab<T>(T obj) where T : UnityEngine.Object { return Engine.Prefab(obj); }
 }
