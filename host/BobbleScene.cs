@@ -125,8 +125,8 @@ public static class BobbleScene
         start.calibrationButton = Btn("Calibrate", start.transform, "MICROPHONE");
         start.grid = grid;
         start.sensitivityAdjuster = PitchParts.Calibration(start.transform, detector);
-        start.curProgress = Progress("BestScore", start.transform);
-        start.soFarProgress = Progress("SoFar", start.transform);
+        start.curProgress = Progress("BestScore", start.transform, false);
+        start.soFarProgress = Progress("SoFar", start.transform, false);
         start.noteValuePreviewMenu = (RectTransform)Obj("Notes", start.transform).transform;
         start.noteValuePreviewPrefab = previewPrefab;
         var fingering = Add<FingeringViewControl>("Fingering", start.transform);
@@ -142,8 +142,8 @@ public static class BobbleScene
 
         var over = Add<BobbleCurriculumGameOverScreen>("GameOverScreen", uiControl.menuUI.transform, false);
         over.scoreLabel = Label("ScoreTitle", over.transform);
-        over.curProgress = Progress("BestScore", over.transform, true);
-        over.newProgress = Progress("YourScore", over.transform, true);
+        over.curProgress = Progress("BestScore", over.transform);
+        over.newProgress = Progress("YourScore", over.transform);
         over.retryButton = Btn("Retry", over.transform, "RETRY");
         over.quitButton = Btn("Quit", over.transform, "QUIT");
         over.nextButton = Btn("Next", over.transform, "NEXT", false);
@@ -332,19 +332,6 @@ public static class BobbleScene
     static PowerupPreview.PowerupDisplayInfo Powerup(string name, string description, Bobble.Colour colour)
     {
         return new PowerupPreview.PowerupDisplayInfo { name = name, description = description, colour = colour, guiSprite = Assets.Sprite(colour + "Bobble") };
-    }
-
-    static CurProgress Progress(string name, Transform parent, bool active = false)
-    {
-        var p = Add<CurProgress>(name, parent, active);
-        p.scoreText = Label("Score", p.transform);
-        p.starRoot = (RectTransform)Obj("Stars", p.transform).transform;
-        for (int i = 1; i <= 3; i++) Img("Star" + i, p.starRoot);
-        p.earnedColour = Color.white;
-        p.unEarnedColour = new Color(0.3f, 0.3f, 0.3f);
-        p.starTargetsRoot = Obj("StarTargets", p.transform);
-        p.starTargetScores = Enumerable.Range(1, 3).Select(i => Label("Target" + i, p.starTargetsRoot.transform)).ToArray();
-        return p;
     }
 
     // ---- what `show` adds ----

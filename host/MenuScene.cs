@@ -197,19 +197,6 @@ public static class MenuScene
         return s;
     }
 
-    static CurProgress Progress(string name, Transform parent)
-    {
-        var p = Add<CurProgress>(name, parent);
-        p.scoreText = Label("Score", p.transform);
-        p.starRoot = (RectTransform)Obj("Stars", p.transform).transform;
-        for (int i = 0; i < 3; i++) Img("Star" + (i + 1), p.starRoot);
-        p.earnedColour = Color.white;
-        p.unEarnedColour = new Color(0.3f, 0.3f, 0.3f);
-        p.starTargetsRoot = Obj("StarTargets", p.transform);
-        p.starTargetScores = Enumerable.Range(1, 3).Select(i => Label("Target" + i, p.starTargetsRoot.transform)).ToArray();
-        return p;
-    }
-
     static MenuScreen CurriculumScreen(Transform parent)
     {
         var s = Screen<CurriculumScreen>("Curriculum", parent, true);

@@ -183,19 +183,6 @@ public static class RhythmScene
         return new[] { 1, 2, 4 }.Select(s => new MusicalObject.PlatformSprite { worldSize = s, sprites = new[] { Assets.Sprite(name + s) } }).ToArray();
     }
 
-    static CurProgress Progress(string name, Transform parent)
-    {
-        var p = Add<CurProgress>(name, parent);
-        p.scoreText = Label("Score", p.transform);
-        p.starRoot = (RectTransform)Obj("Stars", p.transform).transform;
-        for (int i = 1; i <= 3; i++) Img("Star" + i, p.starRoot);
-        p.earnedColour = Color.white;
-        p.unEarnedColour = new Color(0.3f, 0.3f, 0.3f);
-        p.starTargetsRoot = Obj("StarTargets", p.transform);
-        p.starTargetScores = Enumerable.Range(1, 3).Select(i => Label("Target" + i, p.starTargetsRoot.transform)).ToArray();
-        return p;
-    }
-
     /// <summary>A short fading sine tone, as a placeholder for the game's recorded sounds.</summary>
     static AudioClip Tone(string name, float seconds, float hz)
     {

@@ -1,5 +1,6 @@
 // The host's helpers for building scenes in code, as a scene file would lay them out.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -53,6 +54,20 @@ static class Ui
         var r = At(name, parent, position).AddComponent<SpriteRenderer>();
         r.sprite = Assets.Sprite(name);
         return r;
+    }
+
+    /// <summary>A score with its stars and star targets (CurProgress).</summary>
+    public static CurProgress Progress(string name, Transform parent, bool active = true)
+    {
+        var p = Add<CurProgress>(name, parent, active);
+        p.scoreText = Label("Score", p.transform);
+        p.starRoot = (RectTransform)Obj("Stars", p.transform).transform;
+        for (int i = 1; i <= 3; i++) Img("Star" + i, p.starRoot);
+        p.earnedColour = Color.white;
+        p.unEarnedColour = new Color(0.3f, 0.3f, 0.3f);
+        p.starTargetsRoot = Obj("StarTargets", p.transform);
+        p.starTargetScores = Enumerable.Range(1, 3).Select(i => Label("Target" + i, p.starTargetsRoot.transform)).ToArray();
+        return p;
     }
 
     public static T Prefab<T>(T obj) where T : UnityEngine.Object { return Engine.Prefab(obj); }
