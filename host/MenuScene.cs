@@ -28,10 +28,9 @@ public static class MenuScene
             instrument = i, curriculum = Assets.Get<Curriculum>("Curriculum"),
             endlessPitchInfo = Assets.Get<EndlessPitchInfo>("EndlessPitch"), endlessRhythmInfo = Assets.Get<EndlessRhythmInfo>("EndlessRhythm") }).ToArray();
         services.AddComponent<VideoMaster>();
-        services.AddComponent<TimerManager>();
         services.AddComponent<ParseSaver>();
         services.AddComponent<ParseSignIn>();
-        var stats = services.AddComponent<ParseStatTracker>();
+        var stats = Obj("StatTracker", null, true, false).AddComponent<ParseStatTracker>();
         stats._eventStats = new[] { ("RainbowBobbleEarned", 1), ("BombBobbleEarned", 1), ("DrillBobbleEarned", 1), ("StarEarned", 50),
             ("AllStarsEarned", 1), ("AllTunesRecorded", 1), ("SpikeJumped", 100), ("NoteJumped", 500), ("TuneShared", 1) }
             .Select(e => new StatTracker.EventStat { eventName = e.Item1, achievements = new[] { new StatTracker.EventStat.EventAchievementThresholdInfo {

@@ -122,6 +122,7 @@ public class OnlineTests : GameTest
         Engine.Run(6f);
         Assert.Contains("ach_StarsEarned", Social.achievementProgress.Keys);
         Assert.Equal(1, GooglePlayGames.PlayGamesPlatform.Instance.achievementSteps["ach_StarEarned"]);
+        Do("press GamesButton", "press EndlessPitch", "wait 2");
         GameHost.Execute("background");
         Assert.Contains(GA.API.Design.events, e => e.Key.EndsWith(":Sessions:Time") && e.Value > 0);
         GameHost.Execute("foreground");
