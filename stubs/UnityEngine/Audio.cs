@@ -158,7 +158,6 @@ namespace UnityEngine
         static int wavRate;
         static bool hooked;
 
-        public static string[] devices { get { return new[] { "Stand-in microphone" }; } }
 
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {

@@ -39,7 +39,6 @@ namespace UnityEngine
 
         // ---- host API ----
         public static void RegisterScene(string name, Action builder) { scenes[name] = builder; }
-        public static bool HasScene(string name) { return scenes.ContainsKey(name); }
 
         /// <summary>Loads a registered scene now, as the player would at start.</summary>
         public static void LoadScene(string name)

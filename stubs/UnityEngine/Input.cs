@@ -10,7 +10,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
@@ -27,8 +26,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return touchPos; } }
         public static Touch[] touches { get { return touch.HasValue ? new[] { touch.Value } : new Touch[0]; } }
-        public static int touchCount { get { return touch.HasValue ? 1 : 0; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKey(string name) { return held.Contains(Parse(name)); }
         public static bool GetKeyDown(string name) { return down.Contains(Parse(name)); }
@@ -36,9 +33,6 @@ namespace UnityEngine
         static KeyCode Parse(string name) { KeyCode k; return Enum.TryParse(name, true, out k) || Enum.TryParse(name + "Arrow", true, out k) ? k : name.Length == 1 ? (KeyCode)char.ToLowerInvariant(name[0]) : (KeyCode)(-1); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool GetMouseButton(int button) { return button == 0 && held.Contains(KeyCode.Mouse0); }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && down.Contains(KeyCode.Mouse0); }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && up.Contains(KeyCode.Mouse0); }
 
         // ---- host API (not Unity's): input takes effect from the next frame ----
         public static void PressKey(KeyCode key) { pressQueue.Add(key); }

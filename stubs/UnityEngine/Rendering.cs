@@ -9,11 +9,7 @@ namespace UnityEngine
     public class Texture : Object
     {
         public int width, height;
-        public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public sealed class Texture2D : Texture
@@ -29,7 +25,6 @@ namespace UnityEngine
             height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
             return true;
         }
-        public void Apply() { }
     }
 
     public sealed class RenderTexture : Texture
@@ -61,7 +56,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public bool isSupported { get { return true; } }
     }
 
     public class Material : Object
@@ -78,9 +72,7 @@ namespace UnityEngine
         public Color GetColor(string name) { object v; return properties.TryGetValue(name, out v) ? (Color)v : Color.white; }
         public void SetTexture(string name, Texture v) { properties[name] = v; }
         public Texture GetTexture(string name) { object v; return properties.TryGetValue(name, out v) ? (Texture)v : null; }
-        public void SetVector(string name, Vector4 v) { properties[name] = v; }
         public void SetTextureScale(string name, Vector2 scale) { properties[name + "_ST"] = scale; }
-        public bool HasProperty(string name) { return properties.ContainsKey(name); }
     }
 
     public sealed class Mesh : Object
@@ -103,37 +95,31 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
         Material mat;
         public Material material { get { return mat ?? (mat = new Material((Shader)null)); } set { mat = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public Material[] materials { get { return new[] { material }; } set { if (value.Length > 0) mat = value[0]; } }
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
+
+    public sealed class MeshRenderer : Renderer { }
 
     public sealed class LineRenderer : Renderer
     {
         public Vector3[] positions = new Vector3[0];
-        public bool useWorldSpace = true;
         public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public void SetWidth(float start, float end) { }
-        public void SetColors(Color start, Color end) { }
     }
 
-    public sealed class MeshRenderer : Renderer { }
 
     public sealed class TextMesh : Component
     {
         public string text = "";
         public Color color = Color.white;
         public int fontSize;
-        public float characterSize = 1f;
     }
 
     public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
@@ -141,9 +127,7 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public DepthTextureMode depthTextureMode;
-        public float orthographicSize = 5f, fieldOfView = 60f;
-        public bool orthographic = true;
-        public Color backgroundColor;
+        public float orthographicSize = 5f;
         public static Camera main
         {
             get { foreach (var c in FindObjectsOfType<Camera>()) if (c.CompareTag("MainCamera") && c.enabled) return c; return null; }
@@ -164,12 +148,6 @@ namespace UnityEngine
             float h = orthographicSize, w = h * aspect;
             return transform.position + new Vector3((p.x / Screen.width * 2 - 1) * w, (p.y / Screen.height * 2 - 1) * h, p.z);
         }
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            float h = orthographicSize, w = h * aspect;
-            var d = p - transform.position;
-            return new Vector3((d.x / w + 1) / 2 * Screen.width, (d.y / h + 1) / 2 * Screen.height, d.z);
-        }
         public Ray ScreenPointToRay(Vector3 p) { var o = ScreenToWorldPoint(p); o.z = transform.position.z; return new Ray(o, transform.forward); }
     }
 
@@ -178,14 +156,11 @@ namespace UnityEngine
         public struct Particle
         {
             public Vector3 position, velocity;
-            public float lifetime, startLifetime, size;
-            public Color32 color;
+            public float lifetime;
         }
         readonly List<Particle> alive = new List<Particle>();
         public bool isPlaying { get; private set; }
-        public bool loop = true, playOnAwake = true;
-        public float emissionRate = 10f, startLifetime = 1f, startSpeed = 1f, startSize = 1f;
-        public Color startColor = Color.white;
+        public bool playOnAwake = true;
         public bool enableEmission = true;
         public int particleCount { get { return alive.Count; } }
 
@@ -196,7 +171,7 @@ namespace UnityEngine
         public void Emit(int count)
         {
             for (int i = 0; i < count; i++)
-                alive.Add(new Particle { position = transform.position, lifetime = startLifetime, startLifetime = startLifetime, size = startSize, color = startColor });
+                alive.Add(new Particle { position = transform.position, lifetime = 1f });
         }
         public int GetParticles(Particle[] particles)
         {
@@ -207,16 +182,8 @@ namespace UnityEngine
         public void SetParticles(Particle[] particles, int size)
         {
             alive.Clear();
-            for (int i = 0; i < size; i++) alive.Add(particles[i]);
+            for (int i = 0; i < size; i++) if (particles[i].lifetime > 0) alive.Add(particles[i]);
         }
-    }
-
-    public struct Color32
-    {
-        public byte r, g, b, a;
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static implicit operator Color32(Color c) { return new Color32((byte)(Mathf.Clamp01(c.r) * 255), (byte)(Mathf.Clamp01(c.g) * 255), (byte)(Mathf.Clamp01(c.b) * 255), (byte)(Mathf.Clamp01(c.a) * 255)); }
-        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
     }
 
     public class RuntimeAnimatorController : Object
@@ -261,10 +228,7 @@ namespace UnityEngine
         public float speed = 1f;
         public void SetInteger(string name, int value) { parameters[name] = value; }
         public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void SetTrigger(string name) { parameters[name] = true; }
         public void Play(string state) { parameters["state"] = state; }
     }
 

@@ -39,9 +39,6 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static string loadedLevelName { get { return Engine.loadedScene; } }
-        public static int targetFrameRate;
-        public static bool runInBackground;
 
         public static void OpenURL(string url) { openedUrls.Add(url); Console.WriteLine("[open url] " + url); }
         public static bool CanStreamedLevelBeLoaded(string levelName) { return true; }
@@ -58,7 +55,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
@@ -102,7 +98,6 @@ namespace UnityEngine
         public static string GetString(string key, string def = "") { JsonElement e; return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.String ? e.GetString() : def; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
     }
 
@@ -110,7 +105,6 @@ namespace UnityEngine
     {
         /// <summary>Prints Debug.Log lines too when GAME_VERBOSE is set; warnings and errors always go to standard error.</summary>
         static readonly bool verbose = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_VERBOSE"));
-        public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { if (verbose) Console.Error.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
@@ -119,21 +113,16 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
     }
 
     public static class Screen
     {
         public static int width = 1024;
         public static int height = 768;
-        public static float dpi = 160f;
-        public static bool autorotateToPortrait, autorotateToLandscapeLeft, autorotateToLandscapeRight;
-        public static int sleepTimeout;
     }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
-        public static string deviceModel { get { return "stand-in"; } }
     }
 }

@@ -62,7 +62,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Translate(Vector3 v) { Translate(v, Space.Self); }
         public void Translate(Vector3 v, Space space) { position += space == Space.Self ? TransformDirection(v) : v; }
@@ -82,20 +81,15 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string path) { return Find(path); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         List<Transform> siblings { get { return parentT != null ? parentT.children : null; } }
         public void SetAsLastSibling() { if (siblings != null) { siblings.Remove(this); siblings.Add(this); } }
         public void SetAsFirstSibling() { if (siblings != null) { siblings.Remove(this); siblings.Insert(0, this); } }
-        public void SetSiblingIndex(int i) { if (siblings != null) { siblings.Remove(this); siblings.Insert(Mathf.Clamp(i, 0, siblings.Count), this); } }
-        public int GetSiblingIndex() { return siblings != null ? siblings.IndexOf(this) : 0; }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
     }
 
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition, sizeDelta = new Vector2(100, 100), pivot = new Vector2(0.5f, 0.5f);
 

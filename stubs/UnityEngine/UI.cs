@@ -35,20 +35,13 @@ namespace UnityEngine.Events
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public RenderMode renderMode;
         public int sortingOrder;
     }
 
-    public sealed class CanvasGroup : Component
-    {
-        public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
-    }
 }
 
 namespace UnityEngine.UI
@@ -57,32 +50,24 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public Material material;
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
-        public void CrossFadeColor(Color c, float duration, bool ignoreTimeScale, bool useAlpha) { color = c; }
         public virtual void SetNativeSize() { }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class Text : Graphic
     {
         public string text = "";
         public int fontSize = 14;
-        public Font font;
-        public TextAnchor alignment;
     }
 
     public class Image : Graphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Sprite overrideSprite;
         public Type type;
         public float fillAmount = 1f;
-        public bool preserveAspect;
         public override void SetNativeSize()
         {
             if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size;
@@ -94,11 +79,7 @@ namespace UnityEngine.UI
         public bool interactable = true;
         public Graphic targetGraphic;
         public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
-        public bool IsInteractable() { return interactable && GetComponentsInParent().All(g => g.interactable); }
-        IEnumerable<CanvasGroup> GetComponentsInParent()
-        {
-            for (var t = transform; t != null; t = t.parent) { var g = t.gameObject.GetComponent<CanvasGroup>(); if (g) yield return g; }
-        }
+        public bool IsInteractable() { return interactable; }
         internal bool Usable { get { return isActiveAndEnabled && IsInteractable(); } }
     }
 
@@ -120,7 +101,6 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public Graphic graphic;
         ToggleGroup groupRef;
         bool on;
 
@@ -156,9 +136,6 @@ namespace UnityEngine.UI
         public bool allowSwitchOff;
         internal readonly List<Toggle> toggles = new List<Toggle>();
         public void NotifyToggleOn(Toggle toggle) { foreach (var t in toggles.ToArray()) if (t != toggle) t.isOn = false; }
-        public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
-        public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
-        public void SetAllTogglesOff() { bool keep = allowSwitchOff; allowSwitchOff = true; foreach (var t in toggles.ToArray()) t.isOn = false; allowSwitchOff = keep; }
     }
 
     public class InputField : Selectable
@@ -167,7 +144,6 @@ namespace UnityEngine.UI
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChange = new OnChangeEvent();
-        public int characterLimit;
         public Text textComponent;
         public Graphic placeholder;
         string value = "";
@@ -178,8 +154,6 @@ namespace UnityEngine.UI
         }
         public bool isFocused { get; private set; }
 
-        /// <summary>Host API: the player focuses the field.</summary>
-        public void Focus() { if (Usable) isFocused = true; }
         /// <summary>Host API: the player types text into the field and ends editing.</summary>
         public bool Type(string typed)
         {
@@ -187,7 +161,7 @@ namespace UnityEngine.UI
             isFocused = true;
             try
             {
-                text = characterLimit > 0 && typed.Length > characterLimit ? typed.Substring(0, characterLimit) : typed;
+                text = typed;
                 isFocused = false;
                 onEndEdit.Invoke(text);
             }
@@ -202,7 +176,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged = new SliderEvent();
         public float minValue = 0f, maxValue = 1f;
         public bool wholeNumbers;
-        public RectTransform fillRect, handleRect;
         float current;
         public float value
         {
@@ -215,11 +188,6 @@ namespace UnityEngine.UI
                 current = v;
                 onValueChanged.Invoke(v);
             }
-        }
-        public float normalizedValue
-        {
-            get { return maxValue == minValue ? 0f : Mathf.InverseLerp(minValue, maxValue, current); }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
         }
 
         /// <summary>Host API: the player drags the slider to a value.</summary>
@@ -239,27 +207,9 @@ namespace UnityEngine.UI
         public Vector2 normalizedPosition;
         public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition.x = value; } }
         public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition.y = value; } }
-        public void StopMovement() { velocity = Vector2.zero; }
     }
 
-    public abstract class LayoutGroup : MonoBehaviour
-    {
-        public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
-    }
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-        public bool childForceExpandWidth = true, childForceExpandHeight = true;
-    }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; }
-}
-
-namespace UnityEngine
-{
-    [Serializable]
-    public class RectOffset { public int left, right, top, bottom; }
-    public class Font : Object { }
+    public abstract class LayoutGroup : MonoBehaviour { }
+    public class VerticalLayoutGroup : LayoutGroup { }
+    public class HorizontalLayoutGroup : LayoutGroup { }
 }
