@@ -21,7 +21,6 @@ namespace FullSerializer {
         public bool IsDictionary { get { return Value is Dictionary<string, fsData>; } }
 
         public string AsString { get { return (string)Value; } }
-        public List<fsData> AsList { get { return (List<fsData>)Value; } }
         public Dictionary<string, fsData> AsDictionary { get { return (Dictionary<string, fsData>)Value; } }
 
         public override string ToString() {
