@@ -252,12 +252,19 @@ public static class MenuScene
         s.pitchPracticeButton = Btn("PitchPracticeButton", s.transform);
         s.rhythmButton = Btn("EndlessRhythm", s.transform);
         s.rhythmPracticeButton = Btn("RhythmPracticeButton", s.transform);
-        s.rhythmDifficultyPopup = Obj("DifficultyPopup", s.transform, false);
-        s.difficultyBack = Btn("DifficultyBack", s.rhythmDifficultyPopup.transform);
-        s.difficultyEasy = Btn("Easy", s.rhythmDifficultyPopup.transform);
-        s.difficultyMed = Btn("Medium", s.rhythmDifficultyPopup.transform);
-        s.difficultyHard = Btn("Hard", s.rhythmDifficultyPopup.transform);
+        s.rhythmDifficultyPopup = Difficulties(s.transform, out s.difficultyBack, out s.difficultyEasy, out s.difficultyMed, out s.difficultyHard);
         return s;
+    }
+
+    /// <summary>The hidden popup of difficulty buttons that a game or practice list opens.</summary>
+    static GameObject Difficulties(Transform parent, out Button back, out Button easy, out Button medium, out Button hard, bool withMedium = true)
+    {
+        var popup = Obj("DifficultyPopup", parent, false);
+        back = Btn("DifficultyBack", popup.transform);
+        easy = Btn("Easy", popup.transform);
+        medium = withMedium ? Btn("Medium", popup.transform) : null;
+        hard = Btn("Hard", popup.transform);
+        return popup;
     }
 
     static T List<T>(string name, Transform parent, Action<Button> listButton) where T : ListScreen
@@ -332,10 +339,8 @@ public static class MenuScene
             pb.notesText = Label("Notes", b.transform);
             pb.noteConfig = noteConfig;
         });
-        s.difficultyObject = Obj("DifficultyPopup", s.transform, false);
-        s.difficultyBack = Btn("DifficultyBack", s.difficultyObject.transform);
-        s.difficultyEasy = Btn("Easy", s.difficultyObject.transform);
-        s.difficultyHard = Btn("Hard", s.difficultyObject.transform);
+        Button noMedium;
+        s.difficultyObject = Difficulties(s.transform, out s.difficultyBack, out s.difficultyEasy, out noMedium, out s.difficultyHard, false);
         return s;
     }
 
@@ -348,11 +353,7 @@ public static class MenuScene
             rb.initNoteImage = Img("Note", b.transform);
             rb.noteConfig = noteConfig;
         });
-        s.rhythmDifficultyPopup = Obj("DifficultyPopup", s.transform, false);
-        s.difficultyBack = Btn("DifficultyBack", s.rhythmDifficultyPopup.transform);
-        s.difficultyEasy = Btn("Easy", s.rhythmDifficultyPopup.transform);
-        s.difficultyMed = Btn("Medium", s.rhythmDifficultyPopup.transform);
-        s.difficultyHard = Btn("Hard", s.rhythmDifficultyPopup.transform);
+        s.rhythmDifficultyPopup = Difficulties(s.transform, out s.difficultyBack, out s.difficultyEasy, out s.difficultyMed, out s.difficultyHard);
         return s;
     }
 }
