@@ -35,7 +35,7 @@ namespace UnityEngine
         public static event Action fixedStep;
         public static string loadedScene { get; private set; }
 
-        internal class InvokeEntry { public MonoBehaviour owner; public string method; public float time, repeat; }
+        internal class InvokeEntry { public MonoBehaviour owner; public string method; public float time; }
 
         // ---- host API ----
         public static void RegisterScene(string name, Action builder) { scenes[name] = builder; }
@@ -324,9 +324,9 @@ namespace UnityEngine
             foreach (var co in coroutines.Where(c => c.owner == owner && match(c)).ToList()) Finish(co);
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay, repeat = repeat });
+            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay });
         }
 
         static void RunInvokes()
@@ -334,7 +334,7 @@ namespace UnityEngine
             foreach (var i in invokes.ToArray())
             {
                 if (i.time > Time.time || !invokes.Contains(i)) continue;
-                if (i.repeat <= 0) invokes.Remove(i); else i.time += i.repeat;
+                invokes.Remove(i);
                 if (i.owner && i.owner.gameObject.activeInHierarchy) Message(i.owner, i.method);
             }
         }
