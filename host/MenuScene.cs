@@ -15,7 +15,42 @@ public static class MenuScene
         var instruments = Assets.Get<InstrumentConfig>("InstrumentConfig");
         var noteConfig = Assets.Get<NoteConfig>("NoteConfig");
 
-        // Persistent services.
+        // Persistent services: they outlive scene loads, so they are placed on the first load only.
+        if (!servicesPlaced) PlaceServices();
+        Obj("Main Camera", null, true, false).AddComponent<Camera>().tag = "MainCamera";
+
+        // The menu itself.
+        var masterObj = Obj("MenuMaster", null);
+        masterObj.AddComponent<AudioSource>().playOnAwake = false;
+        var scroller = masterObj.AddComponent<MenuScroller>();
+        scroller.scrollTime = 0.5f;
+        scroller.easeType = MathUtils.Easer.Equations.CubicEaseOut;
+        scroller.bgRuins = new MenuScroller.ScrollGroup[0];
+        var master = masterObj.AddComponent<MenuMaster>();
+        var panel = Obj("MenuPanel", masterObj.transform);
+        panel.AddComponent<Canvas>();
+        master.menuPanel = panel;
+        var loader = Add<LoadingScreen>("LoadingScreen", masterObj.transform, false);
+        loader.loadingText = Label("LoadingText", loader.transform);
+        master.loadingScreen = loader;
+        master.avatar = AvatarUi("Avatar", panel.transform, false);
+        master.startScreen = "ProfileSelect";
+
+        var screens = new MenuScreen[]
+        {
+            ProfileSelect(panel.transform, instruments), ProfileSetup(panel.transform, instruments), MainMenu(panel.transform),
+            CurriculumScreen(panel.transform), Games(panel.transform), Tunes(panel.transform), Video(panel.transform),
+            About(panel.transform), PitchPractice(panel.transform, noteConfig), RhythmPractice(panel.transform, noteConfig)
+        };
+        string[] names = { "ProfileSelect", "ProfileSetup", "MainMenu", "Curriculum", "Games", "Tunes", "Video", "About", "PitchPractice", "RhythmPractice" };
+        master._menuScreens = screens.Select((s, i) => new MenuMaster.MenuScreenInfo { name = names[i], screenObject = s }).ToArray();
+    }
+
+    static bool servicesPlaced;
+
+    static void PlaceServices()
+    {
+        servicesPlaced = true;
         var services = Obj("Services", null, true, false);
         services.AddComponent<PlayerPrefsSaver>();
         services.AddComponent<PlayerControl>();
@@ -44,33 +79,6 @@ public static class MenuScene
             .Select(a => new AvatarSpriteInfo { avatar = a, spriteInfo = Part(a.ToString()) }).ToArray();
         avatars.instruments = Enum.GetValues(typeof(BlastAPhone)).Cast<BlastAPhone>()
             .Select(b => new BlastAPhoneSpriteInfo { blastAPhone = b, spriteInfo = Part(b.ToString()) }).ToArray();
-        Obj("Main Camera", null, true, false).AddComponent<Camera>().tag = "MainCamera";
-
-        // The menu itself.
-        var masterObj = Obj("MenuMaster", null);
-        masterObj.AddComponent<AudioSource>().playOnAwake = false;
-        var scroller = masterObj.AddComponent<MenuScroller>();
-        scroller.scrollTime = 0.5f;
-        scroller.easeType = MathUtils.Easer.Equations.CubicEaseOut;
-        scroller.bgRuins = new MenuScroller.ScrollGroup[0];
-        var master = masterObj.AddComponent<MenuMaster>();
-        var panel = Obj("MenuPanel", masterObj.transform);
-        panel.AddComponent<Canvas>();
-        master.menuPanel = panel;
-        var loader = Add<LoadingScreen>("LoadingScreen", masterObj.transform, false);
-        loader.loadingText = Label("LoadingText", loader.transform);
-        master.loadingScreen = loader;
-        master.avatar = AvatarUi("Avatar", panel.transform, false);
-        master.startScreen = "ProfileSelect";
-
-        var screens = new MenuScreen[]
-        {
-            ProfileSelect(panel.transform, instruments), ProfileSetup(panel.transform, instruments), MainMenu(panel.transform),
-            CurriculumScreen(panel.transform), Games(panel.transform), Tunes(panel.transform), Video(panel.transform),
-            About(panel.transform), PitchPractice(panel.transform, noteConfig), RhythmPractice(panel.transform, noteConfig)
-        };
-        string[] names = { "ProfileSelect", "ProfileSetup", "MainMenu", "Curriculum", "Games", "Tunes", "Video", "About", "PitchPractice", "RhythmPractice" };
-        master._menuScreens = screens.Select((s, i) => new MenuMaster.MenuScreenInfo { name = names[i], screenObject = s }).ToArray();
     }
 
     static AvatarPartInfo Part(string name)

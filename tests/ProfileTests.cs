@@ -158,7 +158,14 @@ public class RosterRuleTests : GameTest
         Assert.Same(master, MenuMaster.instance);
         Assert.Same(players, PlayerControl.instance);
         Assert.Equal(2, Object.FindObjectsOfType<MenuMaster>().Length);
-        Assert.Contains("# ProfileSelect", Screen);
+        Assert.Single(Object.FindObjectsOfType<PlayerControl>());
+        Assert.Single(Object.FindObjectsOfType<ParseSaver>());
+        Assert.Single(Object.FindObjectsOfType<StatTracker>());
         Assert.Single(Screen.Split('\n'), l => l.Trim() == "# ProfileSelect");
+        GooglePlayGames.PlayGamesPlatform.Instance.achievementSteps.Clear();
+        NewProfile("Back");
+        PlayerControl.UnitComplete(Assets.Get<Unit>("P1"), 100000);
+        Engine.Run(6f);
+        Assert.Equal(1, GooglePlayGames.PlayGamesPlatform.Instance.achievementSteps["ach_StarEarned"]);
     }
 }
