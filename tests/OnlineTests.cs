@@ -82,7 +82,7 @@ public class OnlineTests : GameTest
         Assert.Equal(id, signedId);
         Assert.True(signIn.IsSignedIn("amy@example.org"));
         signIn.ForgotPassword("amy@example.org");
-        Engine.Step(2);
+        Assert.Contains("amy@example.org", ParseUser.passwordResetsSent);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the Parse SDK's ParseUser: sign-up, log-in with a salted password hash, the
-// current user (kept across restarts), and the user's values fetched from and saved to the store.
+// current user (kept across restarts), the user's values fetched from and saved to the store, and password
+// resets (recorded and printed: no mail is sent).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +15,7 @@ namespace Parse
     {
         static ParseUser current;
         static bool currentLoaded;
+        public static readonly List<string> passwordResetsSent = new List<string>();
 
         public string Username { get; set; }
         public string Email { get; set; }
@@ -87,6 +89,7 @@ namespace Parse
             {
                 if (FindId(store, "email", email) == null)
                     throw new InvalidOperationException("No user found with email " + email + ".");
+                passwordResetsSent.Add(email);
                 Debug.Log("Parse: password reset e-mail sent to " + email);
                 return true;
             });

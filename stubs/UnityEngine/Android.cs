@@ -39,8 +39,6 @@ namespace UnityEngine
 
         public void Call(string method, params object[] args) { Invoke(method, args, BindingFlags.Instance | BindingFlags.Static); }
         public T Call<T>(string method, params object[] args) { return Wrap<T>(Invoke(method, args, BindingFlags.Instance | BindingFlags.Static)); }
-        public void CallStatic(string method, params object[] args) { Invoke(method, args, BindingFlags.Static); }
-        public T CallStatic<T>(string method, params object[] args) { return Wrap<T>(Invoke(method, args, BindingFlags.Static)); }
         public T GetStatic<T>(string field)
         {
             var member = (MemberInfo)type.GetField(field, BindingFlags.Static | BindingFlags.Public) ?? type.GetProperty(field, BindingFlags.Static | BindingFlags.Public);

@@ -26,7 +26,7 @@ namespace UnityEngine
         static AsyncOperation pendingOp;
 
         /// <summary>Simulated seconds per frame.</summary>
-        public static float frameTime = 1f / 60f;
+        const float frameTime = 1f / 60f;
         /// <summary>Exceptions thrown by game code inside engine calls, logged and kept as Unity would log them.</summary>
         public static readonly List<Exception> errors = new List<Exception>();
         /// <summary>Called at the end of each frame (audio rendering, cameras).</summary>

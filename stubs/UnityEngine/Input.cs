@@ -13,7 +13,6 @@ namespace UnityEngine
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
-        public int tapCount;
     }
 
     public static class Input
@@ -47,9 +46,9 @@ namespace UnityEngine
             foreach (var k in releaseQueue) if (held.Remove(k)) up.Add(k);
             pressQueue.Clear(); releaseQueue.Clear();
             if (touch.HasValue && (touch.Value.phase == TouchPhase.Ended || touch.Value.phase == TouchPhase.Canceled)) touch = null;
-            if (touchQueued) { touch = new Touch { position = touchPos, phase = TouchPhase.Began, tapCount = 1 }; touchQueued = false; }
-            else if (releaseQueued && touch.HasValue) { touch = new Touch { position = touchPos, phase = TouchPhase.Ended, tapCount = 1 }; releaseQueued = false; }
-            else if (touch.HasValue) touch = new Touch { position = touchPos, phase = TouchPhase.Stationary, tapCount = 1 };
+            if (touchQueued) { touch = new Touch { position = touchPos, phase = TouchPhase.Began }; touchQueued = false; }
+            else if (releaseQueued && touch.HasValue) { touch = new Touch { position = touchPos, phase = TouchPhase.Ended }; releaseQueued = false; }
+            else if (touch.HasValue) touch = new Touch { position = touchPos, phase = TouchPhase.Stationary };
         }
         internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); pressQueue.Clear(); releaseQueue.Clear(); touch = null; touchQueued = releaseQueued = false; }
     }

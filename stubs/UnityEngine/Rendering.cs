@@ -10,12 +10,10 @@ namespace UnityEngine
     {
         public int width, height;
     }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public sealed class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
         /// <summary>Reads the size of a PNG image (pixels are not kept: nothing is drawn here).</summary>
         public bool LoadImage(byte[] data)
@@ -37,20 +35,10 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0)); } }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
         }
-    }
-
-    public struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents { get { return size * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
     }
 
     public sealed class Shader : Object
@@ -96,7 +84,6 @@ namespace UnityEngine
         Material mat;
         public Material material { get { return mat ?? (mat = new Material((Shader)null)); } set { mat = value; } }
         public Material[] materials { get { return new[] { material }; } set { if (value.Length > 0) mat = value[0]; } }
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
     }
 
     public class SpriteRenderer : Renderer

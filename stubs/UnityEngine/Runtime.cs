@@ -52,7 +52,6 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
@@ -65,10 +64,9 @@ namespace UnityEngine
             deltaTime = step * timeScale;
             time += deltaTime;
             unscaledDeltaTime = step;
-            unscaledTime += step;
             realtimeSinceStartup += step;
         }
-        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0; frameCount = 0; timeScale = 1f; }
     }
 
     public static class PlayerPrefs

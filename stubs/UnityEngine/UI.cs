@@ -17,8 +17,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
     }
 
@@ -27,8 +25,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg) { foreach (var l in listeners.ToArray()) l(arg); }
     }
 }
@@ -115,7 +111,7 @@ namespace UnityEngine.UI
             set
             {
                 if (on == value) return;
-                if (!value && groupRef && !groupRef.allowSwitchOff && !groupRef.toggles.Any(t => t != this && t.on)) return;
+                if (!value && groupRef && !groupRef.toggles.Any(t => t != this && t.on)) return;
                 on = value;
                 if (value && groupRef) groupRef.NotifyToggleOn(this);
                 onValueChanged.Invoke(value);
@@ -133,7 +129,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : MonoBehaviour
     {
-        public bool allowSwitchOff;
         internal readonly List<Toggle> toggles = new List<Toggle>();
         public void NotifyToggleOn(Toggle toggle) { foreach (var t in toggles.ToArray()) if (t != toggle) t.isOn = false; }
     }
@@ -141,16 +136,14 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public OnChangeEvent onValueChange = new OnChangeEvent();
         public Text textComponent;
         public Graphic placeholder;
         string value = "";
         public string text
         {
             get { return value; }
-            set { this.value = value ?? ""; if (textComponent) textComponent.text = this.value; onValueChange.Invoke(this.value); }
+            set { this.value = value ?? ""; if (textComponent) textComponent.text = this.value; }
         }
         public bool isFocused { get; private set; }
 
@@ -175,7 +168,6 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
         public float minValue = 0f, maxValue = 1f;
-        public bool wholeNumbers;
         float current;
         public float value
         {
@@ -183,7 +175,6 @@ namespace UnityEngine.UI
             set
             {
                 float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
                 if (current == v) return;
                 current = v;
                 onValueChanged.Invoke(v);
