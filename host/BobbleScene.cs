@@ -94,6 +94,7 @@ public static class BobbleScene
         colourControl.avatar = avatar;
         launcher.colourControl = colourControl;
         PitchParts.NoteDisplay(ui, detector);
+        PitchParts.Tuner(ui, detector);
 
         var combo = At("ComboControl", null, Vector3.zero).AddComponent<ComboControl>();
         combo.colourControl = colourControl;

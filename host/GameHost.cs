@@ -157,17 +157,42 @@ public static class GameHost
         var text = go.GetComponent<Text>();
         var image = go.GetComponent<Image>();
         var screen = go.GetComponent<MenuScreen>();
+        var meter = go.GetComponent<VUMeter>();
         if (screen != null) line = "# " + go.name;
-        else if (button != null) line = "[" + go.name + "]" + (button.interactable ? "" : " (disabled)");
+        else if (button != null) line = "[" + go.name + "]" + (button.interactable ? "" : " (disabled)") + State(go);
         else if (toggle != null) line = (toggle.isOn ? "(x) " : "( ) ") + go.name;
         else if (field != null) { line = go.name + ": \"" + field.text + "\"" + (field.isFocused ? " (typing)" : ""); }
         else if (slider != null) line = go.name + ": " + slider.value.ToString("0.##", CultureInfo.InvariantCulture);
-        else if (text != null && text.enabled && !string.IsNullOrEmpty(text.text) && t.parent?.GetComponent<InputField>() == null)
+        else if (meter != null) line = go.name + ": " + Reading(meter).ToString("0.##", CultureInfo.InvariantCulture);
+        else if (text != null && text.enabled && Seen(text.color) && !string.IsNullOrEmpty(text.text) && t.parent?.GetComponent<InputField>() == null)
             line = go.name + ": " + text.text.Replace("\n", " / ");
-        else if (image != null && image.enabled && IsMarker(go.name)) line = "<" + go.name + ">";
-        else if (image != null && image.enabled && go.name.StartsWith("Note") && image.sprite != null) line = "<" + image.sprite.name + ">";
+        else if (image != null && image.enabled && Seen(image.color) && IsMarker(go.name)) line = "<" + go.name + ">";
+        else if (image != null && image.enabled && Seen(image.color) && (go.name.StartsWith("Note") || go.name == "Accidental") && image.sprite != null)
+            line = "<" + image.sprite.name + ">";
         if (line != null) sb.Append(' ', depth * 2).Append(line).Append('\n');
         foreach (Transform child in t) Describe(child, line != null ? depth + 1 : depth, sb);
+    }
+
+    /// <summary>Whether a colour's alpha shows at all on an 8-bit screen (the game fades texts and letters out to nothing).</summary>
+    static bool Seen(Color colour) { return colour.a * 255 >= 0.5f; }
+
+    /// <summary>What a button's colours stand for: a mission's state, a unit's earned stars.</summary>
+    static string State(GameObject go)
+    {
+        var mission = go.GetComponent<MissionButton>();
+        if (mission != null)
+            return mission.bg.color == mission.completedMissionColour ? " (complete)" : mission.bg.color == mission.lockedMissionColour ? " (locked)" : " (current)";
+        var unit = go.GetComponent<UnitButton>();
+        if (unit == null || unit.starList.childCount == 0) return "";
+        return " (stars " + unit.starList.Cast<Transform>().Count(s => s.GetComponent<Image>().color == unit.earnedStar) + "/" + unit.starList.childCount + ")";
+    }
+
+    /// <summary>The value a meter's needle points at, in the meter's own units (the tuner's: cents).</summary>
+    static float Reading(VUMeter meter)
+    {
+        float angle = meter.indicator.rectTransform.localEulerAngles.z;
+        float t = (-(angle > 180 ? angle - 360 : angle) - meter.angleRange.min) / (meter.angleRange.max - meter.angleRange.min);
+        return meter.minValue + t * (meter.maxValue - meter.minValue);
     }
 
     static bool IsMarker(string name)

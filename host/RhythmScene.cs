@@ -1,6 +1,7 @@
 // The host's builder for the "rhythm" scene: the objects and inspector values a scene file would hold.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using static Ui;
@@ -206,14 +207,13 @@ public static class RhythmScene
         string state = "score " + scorer.scoreText.text + (scorer.comboText.text != "" ? " combo " + scorer.comboText.text : "")
             + (endless ? "" : ", lives " + Math.Max(0, RunnerScorer.lives) + ", phrase " + (scorer.GetLivesPerPhrase().Length + 1));
         float rx = runner.transform.position.x, speed = Math.Abs(Scroller.GetLayerScrollSpeed(0));
-        if (speed == 0) speed = spawner.runSpeed;
         var notes = UnityEngine.Object.FindObjectsOfType<Note>();
         var on = notes.FirstOrDefault(n => n.transform.position.x <= rx && n.noteEndMarker.position.x > rx);
         var next = notes.Where(n => n.transform.position.x > rx).OrderBy(n => n.transform.position.x).FirstOrDefault();
         string doing = spawner.levelDone ? "level done" : runner.dying ? "dying" : spawner.isPaused ? "paused" : Scroller.baseSpeed == 0 ? "waiting"
             : new[] { "running", "up", "landing" }[runner.GetComponentInChildren<Animator>().GetInteger("RunState")];
-        string track = (on ? ", at the runner: " + on.noteType + " ends in " + Secs(on.noteEndMarker.position.x - rx, speed) : "")
-            + (next ? ", next " + next.noteType + " in " + Secs(next.transform.position.x - rx, speed) : "");
+        string track = (on ? ", at the runner: " + on.noteType + " ends in " + Secs(on.noteEndMarker.position.x, rx, speed, spawner) : "")
+            + (next ? ", next " + next.noteType + " in " + Secs(next.transform.position.x, rx, speed, spawner) : "");
         string texts = string.Join("", UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => t.text != "" && t.color.a > 0.05f).Select(t => " \"" + t.text + "\""));
         string lives = string.Join(" ", UnityEngine.Object.FindObjectsOfType<PhraseScore>().Select(p => p.livesLeftText.text == "" ? p.livesRect.Cast<Transform>().Count(l => l.GetComponent<Image>().sprite == p.remainingLifeSprite).ToString() : "x"));
         string types = string.Join(", ", UnityEngine.Object.FindObjectsOfType<NoteTypePreview>().Select(p => p.noteName.text.Split('\n')[0] + (p.newLabel.activeSelf ? " (new)" : "")));
@@ -223,5 +223,26 @@ public static class RhythmScene
             + (types != "" ? "\nnote types: " + types : "") + (lives != "" ? "\nlives per phrase: " + lives : "") + (stars != "" ? "\nstars: " + stars : "");
     }
 
-    static string Secs(float distance, float speed) { return (distance / speed).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "s"; }
+    /// <summary>
+    /// Seconds until the track point x reaches the runner. The track moves at the speed of the object the metronome is on,
+    /// switching at each object's start time (the spawner's own list, read as a debugger would): with constant-length notes
+    /// (Hard) the longer a note lasts, the slower it passes. Until the next switch it moves at its speed now.
+    /// </summary>
+    static string Secs(float x, float rx, float speed, ObstacleSpawner spawner)
+    {
+        var objects = ((System.Collections.IList)typeof(ObstacleSpawner).GetField("musicalObjects", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(spawner))
+            .Cast<object>().Select(o => (obj: (MusicalObject)o.GetType().GetField("musicObj").GetValue(o), start: (float)o.GetType().GetField("startTime").GetValue(o))).ToList();
+        float t = spawner.metronome.time, secs = 0, left = x - rx;
+        int i = objects.FindLastIndex(o => o.start < t);
+        Func<float> speedNow = () => i < 0 ? spawner.runSpeed : spawner.runSpeed * Scroller.GetLayerScrollSpeedMultiplier(0) * spawner.GetSpeedMultiplier(objects[i].obj.noteType);
+        float v = speed > 0 ? speed : speedNow();
+        while (i + 1 < objects.Count && left > v * (objects[i + 1].start - t))
+        {
+            secs += objects[i + 1].start - t;
+            left -= v * (objects[i + 1].start - t);
+            t = objects[++i].start;
+            v = speedNow();
+        }
+        return (secs + left / v).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "s";
+    }
 }

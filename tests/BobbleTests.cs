@@ -89,6 +89,7 @@ public class BobbleTests : GameTest
         Assert.True(shot.rigidbody2D.velocity.y > 0); // bounced off the right wall
         Do("mic off", "wait 2");
         Assert.Contains("ScoreValue: 1,100", Screen); // it joined the red row: 11 popped
+        Assert.Contains("TunerMeter: -0.03", Screen); // D4 is 293.665 Hz
         Do("wait 3", "press Start", "press TutOK");
         Shot(D);
         Shot(A);
@@ -213,6 +214,7 @@ public class BobbleTests : GameTest
         Assert.NotNull(powerup);
         Assert.Contains("Message: play any note to fire", Screen);
         Do("wait 1", "mic off", "wait 2");
+        Assert.DoesNotContain("Message:", Screen); // faded out
         Assert.True(powerup == null || powerup.coord != null); // fired: it popped or joined the grid
     }
 

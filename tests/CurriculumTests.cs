@@ -13,6 +13,7 @@ public class CurriculumTests : GameTest
         Do("press CurriculumButton");
         Assert.Contains("EarnedStars: 0", Screen);
         Assert.Contains("TotalStars: 18", Screen);
+        Assert.Contains("[MissionButton(Clone)] (locked)\n    Name: 2", Screen);
         Do("press MissionButton#2");
         Assert.DoesNotContain("MissionTitle", Screen);
         Do("press MissionButton");
@@ -23,6 +24,10 @@ public class CurriculumTests : GameTest
         Do("press PopupBack", "press Back", "press CurriculumButton", "press MissionButton#2");
         Assert.Contains("MissionTitle: MIssION 2", Screen);
         Assert.Contains("EarnedStars: 6", Screen);
+        Assert.Contains("[MissionButton(Clone)] (complete)\n    Name: 1", Screen);
+        Assert.Contains("[MissionButton(Clone)] (current)\n    Name: 2", Screen);
+        Do("press PopupBack", "press MissionButton");
+        Assert.Contains("[UnitButton(Clone)] (stars 2/3)\n    Title: 1\n    Type: pITCH GAME", Screen);
         Assert.Single(Object.FindObjectsOfType<MissionButton>(), b => b.tick.enabled);
     }
 

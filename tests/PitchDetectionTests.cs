@@ -65,17 +65,14 @@ public class PitchDetectionTests : GameTest
     {
         Scene();
         Hear(466.16f * Mathf.Pow(2, 20 / 1200f), 1.5f);
-        Assert.Equal("Letter_B", letter.noteSprite.sprite.name);
-        Assert.Equal("Accidental_Flat", letter.accidentalSprite.sprite.name);
-        Assert.True(letter.accidentalSprite.gameObject.activeSelf);
-        Assert.Equal(1f, letter.noteSprite.color.a);
-        // +20 cents on a -50..50 meter sweeping -60..60 degrees, turned clockwise: -24.
+        // B-flat, +20 cents on a -50..50 meter sweeping -60..60 degrees, turned clockwise: -24.
+        Assert.Contains("<Letter_B>\n<Accidental_Flat>\nTunerMeter: 19.", Screen);
         Assert.InRange(tuner.vuMeter.indicator.rectTransform.localEulerAngles.z, 335f, 337f);
         Hear(0, detector.detectionTimeOut);
         Assert.Equal(1f, letter.noteSprite.color.a);
         Hear(0, 0.8f);
-        Assert.InRange(letter.noteSprite.color.a, -0.05f, 0.05f);
-        Assert.Equal(letter.noteSprite.color.a, letter.accidentalSprite.color.a);
+        Assert.DoesNotContain("<Letter_B>", Screen);
+        Assert.DoesNotContain("<Accidental_Flat>", Screen);
     }
 
     [Fact]

@@ -112,6 +112,11 @@ public class RhythmTests : GameTest
         Assert.Contains("Endless difficulty " + level + ", " + bpm + " bpm", Screen);
         var occluders = Object.FindObjectOfType<ScrollStuffSpawn>();
         Assert.Equal(clouds, occluders.spriteColor.a, 3);
+        var first = NextNote();
+        Touch(first);
+        float endsIn = float.Parse(System.Text.RegularExpressions.Regex.Match(Screen, @"ends in ([\d.]+)s").Groups[1].Value, CultureInfo.InvariantCulture), from = Time.time;
+        Release(first);
+        Assert.InRange(Time.time - from, endsIn - 0.1f, endsIn + 0.1f); // in Hard each note passes at its own speed
         for (int i = 0; i < 100 && occluders.spriteColor.a == clouds; i++) PlayNotes(1);
         Assert.Equal(clouds + 1 / 3f, occluders.spriteColor.a, 3);
         PlayNotes(10);
