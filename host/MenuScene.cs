@@ -16,7 +16,7 @@ public static class MenuScene
         var noteConfig = Assets.Get<NoteConfig>("NoteConfig");
 
         // Persistent services: they outlive scene loads, so they are placed on the first load only.
-        if (!servicesPlaced) PlaceServices();
+        if (signInHelper == null) PlaceServices();
         Obj("Main Camera", null, true, false).AddComponent<Camera>().tag = "MainCamera";
 
         // The menu itself.
@@ -46,11 +46,8 @@ public static class MenuScene
         master._menuScreens = screens.Select((s, i) => new MenuMaster.MenuScreenInfo { name = names[i], screenObject = s }).ToArray();
     }
 
-    static bool servicesPlaced;
-
     static void PlaceServices()
     {
-        servicesPlaced = true;
         var services = Obj("Services", null, true, false);
         services.AddComponent<PlayerPrefsSaver>();
         services.AddComponent<PlayerControl>();
