@@ -63,6 +63,7 @@ public class Carousel : BehaviourBase
 	public void Clear()
 	{
 		items.Clear();
+		Reposition();
 	}
 
 	private void Reposition()

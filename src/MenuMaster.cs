@@ -82,9 +82,9 @@ public class MenuMaster : StaticBehaviour<MenuMaster>
         if(!string.IsNullOrEmpty(curScreen) && newScreen != curScreen) {
             var curScreenObj = menuScreens[curScreen];
             showAvi = curScreenObj.showAvatar;
-            // Back navigation follows the screen we came from, so each forward move overwrites the
-            // previous back target.
-            updScreen.backScreen = curScreen;
+            // A forward move makes the screen we came from the back target; going back keeps the
+            // earlier screen's own.
+            if (!isBackAction) updScreen.backScreen = curScreen;
 
             if (doScroll) toScrollOff.Add((RectTransform)curScreenObj.transform);
             else curScreenObj.gameObject.SetActive(false);

@@ -188,9 +188,10 @@ public class PlayerControl : StaticBehaviour<PlayerControl>
         OnlineSaver.currentSaver.QueryObject("PlayerInfo",
             delegate(bool success, DBObject data, string error)
             {
-                if (success && data != null)
+                // A stored profile that can't be read comes back without an ID: not found.
+                PlayerInfo playerInfo = success && data != null ? PlayerInfo.GetPlayerInfo(data) : default(PlayerInfo);
+                if (playerInfo.ID != null)
                 {
-                    PlayerInfo playerInfo = PlayerInfo.GetPlayerInfo(data);
                     // TryAdd leaves an existing local entry unchanged and skips the save, so a
                     // profile already present keeps its local data instead of being replaced by
                     // the fetched one.
@@ -284,9 +285,10 @@ public class PlayerControl : StaticBehaviour<PlayerControl>
         PlayerInfo local = curPlayer.Value;
         OnlineSaver.currentSaver.QueryObject(PlayerInfo.GetDBObject(local).id, delegate(bool success, DBObject data, string error)
         {
-            if (success && data != null)
+            PlayerInfo online = success && data != null ? PlayerInfo.GetPlayerInfo(data) : default(PlayerInfo);
+            if (online.ID != null)
             {
-                local = local.Sync(PlayerInfo.GetPlayerInfo(data));
+                local = local.Sync(online);
                 PlayerInfo.UpdateDBObject(local, data);
             }
             else data = PlayerInfo.GetDBObject(local);
@@ -795,9 +797,9 @@ public struct PlayerInfo
     public PlayerInfo CompleteTutorial(GameType forGameType, int tutIDCompleted)
     {
         PlayerInfo updated = new PlayerInfo(this); 
-        // The first call stores 1 whatever tutIDCompleted is. Later calls raise the stored value
-        // to tutIDCompleted when it is higher.
-        if (!updated.completedTutorials.TryAdd(forGameType, 1))
+        // The first call stores tutIDCompleted. Later calls raise the stored value to
+        // tutIDCompleted when it is higher.
+        if (!updated.completedTutorials.TryAdd(forGameType, tutIDCompleted))
         {
             if (updated.completedTutorials[forGameType] < tutIDCompleted)
                 updated.completedTutorials[forGameType] = tutIDCompleted;
@@ -857,8 +859,6 @@ public struct PlayerInfo
 
         foreach (KeyValuePair<GameType, int> tutCompleted in other.completedTutorials)
         {
-            // Because CompleteTutorial stores 1 on a first add, a tutorial count that exists only
-            // in the other profile arrives here as 1.
             synced = synced.CompleteTutorial(tutCompleted.Key, tutCompleted.Value);
         }
 
@@ -973,8 +973,7 @@ public struct PlayerInfo
         {
             DebugExtras.LogWarning("Parse playerInfo obj in invalid format");
             DebugExtras.LogWarning(e);
-            // On failure it returns default(PlayerInfo), whose ID is null. AddOnlinePlayer would
-            // then throw when adding it to the dictionary.
+            // On failure it returns default(PlayerInfo), whose ID is null; callers check for it.
             return default(PlayerInfo);
         }
         catch (Exception e)

@@ -109,6 +109,14 @@ public class OnlineTests : GameTest
         Assert.Equal("Net", PlayerControl.playerName);
         Assert.True(PlayerControl.playerOnline);
         Assert.Equal(250, PlayerControl.GetUnitProgress(Assets.Get<Unit>("P1")));
+
+        bool saved = false;
+        OnlineSaver.currentSaver.SaveObject(new DBObject("PlayerInfo") { { "name", "Net" } }, (s, e) => saved = s);
+        Wait(() => saved);
+        loaded = null;
+        PlayerControl.AddOnlinePlayer(s => loaded = s);
+        Wait(() => loaded.HasValue);
+        Assert.False(loaded.Value); // a stored profile that can't be read is not found
     }
 
     [Fact]

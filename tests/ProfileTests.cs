@@ -142,10 +142,11 @@ public class RosterRuleTests : GameTest
         p = p.CompleteUnit("P1", 300).CompleteUnit("P1", 100).SetEndlessScore(GameType.Pitch, 50).SetEndlessScore(GameType.Pitch, 20);
         Assert.Equal(300, p.GetUnitScore("P1"));
         Assert.Equal(50, p.endlessScores[GameType.Pitch]);
-        var other = new PlayerInfo(p).CompleteUnit("P2", 70).CompleteUnit("P1", 400);
+        var other = new PlayerInfo(p).CompleteUnit("P2", 70).CompleteUnit("P1", 400).CompleteTutorial(GameType.Pitch, 2);
         var synced = p.Sync(other);
         Assert.Equal(400, synced.GetUnitScore("P1"));
         Assert.Equal(70, synced.GetUnitScore("P2"));
+        Assert.Equal(2, synced.GetTutorialsCompleted(GameType.Pitch));
     }
 
     [Fact]
