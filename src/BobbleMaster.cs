@@ -60,6 +60,7 @@ public class BobbleMaster : StaticBehaviour<BobbleMaster>
 		levelIndex = 0;
 		gameMode = GameMode.Endless;
 		curUnit = null;
+		curDifficulty = 0;
 		if (endlessInfo)
 		{
 			curEndlessNotes = endlessInfo.notes;
@@ -87,10 +88,10 @@ public class BobbleMaster : StaticBehaviour<BobbleMaster>
 		curUnit = unit;
 		curDifficulty = difficulty;
 		
-		var p = unit.pitchLevels[0];
+		var p = unit.pitchLevels[0].Copy();
 
-		// This changes the shared unit asset's first level in place, so the practice difficulty
-		// settings persist on that object and reach later loads that use it.
+		// The practice difficulty settings go on a copy, so the shared unit asset keeps its own
+		// for the curriculum.
 		p.showStaves = p.careAboutOctaves = difficulty > 0;
 		// Practice never announces new notes on the start screen.
 		p.newNotes = new OctavedNote[0];
@@ -292,7 +293,8 @@ public class BobbleMaster : StaticBehaviour<BobbleMaster>
 			{
 				PlayerControl.CompleteTutorial(GameType.Pitch, tutLevel);
 			}
-			LoadLevel(gameMode == GameMode.Endless ? GetEndlessPitchLevel(curEndlessNotes, levelIndex) : curUnit.pitchLevels[levelIndex]);
+			if (gameMode == GameMode.Practice) LoadPractice(curUnit, curDifficulty);
+			else LoadLevel(gameMode == GameMode.Endless ? GetEndlessPitchLevel(curEndlessNotes, levelIndex) : curUnit.pitchLevels[levelIndex]);
 		}
 		else
 		{
@@ -330,8 +332,9 @@ public class BobbleMaster : StaticBehaviour<BobbleMaster>
 					var nextLevel = curUnit.pitchLevels[levelIndex];
 					if (gameMode == GameMode.Practice)
 					{
-						// Every practice level gets the difficulty flags again, because each level
-						// object is edited in place.
+						// Every practice level is a copy with the difficulty flags, so the unit
+						// asset keeps its own.
+						nextLevel = nextLevel.Copy();
 						nextLevel.careAboutOctaves = nextLevel.showStaves = curDifficulty > 0;
 					}
 					LoadLevel(nextLevel);

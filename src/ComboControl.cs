@@ -47,6 +47,7 @@ public class ComboControl : BehaviourBase {
             if (remainingComboTime <= 0) {
                 comboActivated = false;
                 launcher.enabled = true;
+                powerupPreview.Hide();
                 panel.SetActive(false);
 
             } else {
@@ -120,7 +121,8 @@ public class ComboControl : BehaviourBase {
                 return;
             }
         }
-        StartCoroutine(ActivateCombo());
+        // A note fired while the combo waits to start doesn't start a second one.
+        if (!waitingToActivate) StartCoroutine(ActivateCombo());
     }
 
     IEnumerator ActivateCombo() {
@@ -153,8 +155,9 @@ public class ComboControl : BehaviourBase {
         DebugExtras.Assert(curPowerupPrefab);
         powerupPreview.ShowPowerup(curPowerupPrefab.colour);
 
-        // Combo length is notes minus one with a minimum of 2, so 5 notes give 4.
-        var numComboNotes = Mathf.Max(2, curLevel.notes.Length - 1);
+        // Combo length is notes minus one with a minimum of 2, so 5 notes give 4, but never more
+        // than the level's notes, since no note is in the combo twice.
+        var numComboNotes = Mathf.Min(curLevel.notes.Length, Mathf.Max(2, curLevel.notes.Length - 1));
         comboFills = new float[numComboNotes];
         comboNotesCompleted = new bool[numComboNotes];
         var comboNoteList = new List<ColourControl.NoteColour>();

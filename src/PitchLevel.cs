@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// One pitch game level. A class, so practice settings written to a unit's level stay on it.
+/// One pitch game level, shared by whatever loads it; practice settings go on a Copy.
 /// </summary>
 [Serializable]
 public class PitchLevel
@@ -13,4 +13,6 @@ public class PitchLevel
     public bool showStaves;
     public Bobble.Colour[] powerupBobbles;
     public Bobble.Colour newPowerup;
+
+    public PitchLevel Copy() { return (PitchLevel)MemberwiseClone(); }
 }

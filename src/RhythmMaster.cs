@@ -214,7 +214,7 @@ public class RhythmMaster : StaticBehaviour<RhythmMaster> {
         {
             // The stage advances once the spawner has played barsInStage phrases for the current
             // stage. It never moves past the last stage, so endless play stays there.
-            if (spawner.stagePhrases >= curEndlessInfo.stages[levelIndex].barsInStage && levelIndex < curEndlessInfo.stages.Count - 1)
+            if (levelIndex < curEndlessInfo.stages.Count - 1 && spawner.stagePhrases >= curEndlessInfo.stages[levelIndex].barsInStage)
             {
                 levelIndex++;
                 DebugExtras.Log("Advanced to stage " + levelIndex);

@@ -131,11 +131,12 @@ public class RunnerScorer : StaticBehaviour<RunnerScorer>
   public void Jumped(float timeToNoteStart, NoteType noteType)
   {
     // Sixteenths for the note length, e.g. a note of 1 beat gives 4 ticks; the loop below skips
-    // ticks already in the past for late jumps.
+    // ticks already in the past for late jumps, and they are not scored.
     sixteenthsRemaining = (int) (4f*MusicalObject.NoteTypeToBeats(noteType));
     nextSixteenth = metronome.time + timeToNoteStart + metronome.beatTime/4;
     while (nextSixteenth < metronome.time) {
       nextSixteenth += metronome.beatTime/4;
+      sixteenthsRemaining--;
     }
     lastJumpOn = Time.time;
     DebugExtras.Log("Scoreing jump at dist: " + timeToNoteStart);

@@ -154,6 +154,11 @@ public class BobbleTests : GameTest
         Do("press PowerupOK", "press Start", "wait 2", "press Pause", "press Quit", "wait 1");
         Assert.Contains("# PitchPractice", Screen);
         Assert.Equal(1, Events(":Games:PitchPractice:Exercise2:Aborted:Time")); // the last unit is exercise 2
+        Do("press Back", "press EndlessPitch", "wait 1");
+        Assert.Equal(0, BobbleMaster.curDifficulty); // endless scores go to the easy stat, whatever was practised
+        Do("press Quit", "wait 1", "press Back", "press CurriculumButton", "press MissionButton", "press UnitButton", "wait 1");
+        Assert.Contains("New: NEW!", Screen); // the unit as the curriculum has it, not as practised
+        Assert.DoesNotContain("<Note>", Screen);
     }
 
     [Fact]
@@ -317,14 +322,22 @@ public class BobbleTests : GameTest
         Do("wait 1");
         Assert.False(combo.comboActivated);
         combo.NoteFired(ColourControl.colours[1]);
-        Do("wait 1");
+        Do("wait 0.3");
+        combo.NoteFired(ColourControl.colours[0]); // before the combo starts, 0.6 s after the third of each note
+        Do("wait 0.7");
         Assert.True(combo.comboActivated);
         Assert.False(launcher.enabled);
         Assert.Contains("combo: ", Screen);
-        Do("wait 10");
-        Assert.False(combo.comboActivated);
+        Do("wait 9.7");
+        Assert.False(combo.comboActivated); // 10 s from its start: one combo, not a second one restarted by that note
         Assert.True(launcher.enabled);
         Assert.DoesNotContain("combo: ", Screen);
+        var one = ColourControl.GetNoteColour(BobbleMaster.curLevel.notes[0]);
+        BobbleMaster.curLevel.notes = new[] { one.note };
+        combo.SetNotes(new[] { one });
+        for (int i = 0; i < combo.numOfEachToTrigger; i++) combo.NoteFired(one);
+        Do("wait 1");
+        Assert.True(combo.comboActivated); // a level of one note: a combo of one
     }
 
     [Fact]
