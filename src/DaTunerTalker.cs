@@ -314,7 +314,7 @@ public class DaTunerTalker : BehaviourBase
 		} 
 		finally
 		{
-			javaResults.Dispose();
+			if (javaResults != null) javaResults.Dispose();
 			lastSamplesRemaining = samplesRemaining;
 		}
 

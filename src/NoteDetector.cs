@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 public class NoteDetector : BehaviourBase {
 
@@ -66,6 +67,9 @@ public class NoteDetector : BehaviourBase {
 
 		Debug.Log ("Sharps trend?" + CheckPitchLevelsForSharpsOrFlats());
 
+		// Only the note name is respelled; an octave or cents after it stay as they are.
+		string[] messageComponents = noteString.Split(',');
+		noteString = messageComponents[0];
 		// Sharps are used unless some pitch level in the current unit uses a flat note.
 		if (CheckPitchLevelsForSharpsOrFlats ()) 
 		{
@@ -107,8 +111,8 @@ public class NoteDetector : BehaviourBase {
 				break;
 			}
 		}
+		messageComponents[0] = noteString;
 		
-		string[] messageComponents = noteString.Split(',');
 		OctavedNote note;
 		
 		if( messageComponents.Length == 1 ) {
@@ -119,7 +123,7 @@ public class NoteDetector : BehaviourBase {
 		
 		float centsError = 0f;
 		if( messageComponents.Length > 2 ) {
-			centsError = float.Parse( messageComponents[2] );
+			centsError = float.Parse( messageComponents[2], CultureInfo.InvariantCulture );
 		}
 		
 		OnNoteDetected( note, centsError );
@@ -203,7 +207,7 @@ public class NoteDetector : BehaviourBase {
 	public void OnVolumeEvent( string signalFloorString ) {
 		string[] messageComponents = signalFloorString.Split( ',' );
 
-		OnVolumeEvent( float.Parse( messageComponents[0] ), float.Parse( messageComponents[1] ) );
+		OnVolumeEvent( float.Parse( messageComponents[0], CultureInfo.InvariantCulture ), float.Parse( messageComponents[1], CultureInfo.InvariantCulture ) );
 	}
 
 

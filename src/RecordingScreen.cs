@@ -390,6 +390,9 @@ public class RecordingScreen : BehaviourBase
 	{
 		listenButtonStop.gameObject.SetActive(true);
 		isPlaying = true;
+		// The score scrolls over the playback as it did over the take.
+		recordingStartTime = Time.time + recorderEngine.trackLength * 0.15f;
+		recordingEndTime = Time.time + recorderEngine.trackLength * 0.85f;
 		BroadcastMessage("Play");
 		sliderHolder.audio.Play();
 	}

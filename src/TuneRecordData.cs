@@ -204,6 +204,8 @@ public class TuneRecordData : BehaviourBase {
             Texture2D tex2d = scoreRequest.texture;
             // Scores are keyed by file name, and a repeated name throws.
             scores.Add(scoreName, Sprite.Create(scoreRequest.textureNonReadable, new Rect(0, 0, tex2d.width, tex2d.height), Vector2.zero));
+            // The readable copy was only needed for its size.
+            Destroy(tex2d);
             DebugExtras.Log("Score fetched");
         } else {
             OnFetchError("Error fetching score from " + url + " :: " + scoreRequest.error);

@@ -30,12 +30,10 @@ public class UINoteDisplay : BehaviourBase {
 	protected override void Update () {
 		base.Update();
 
-		// The 0.01 tolerance stops the fade from oscillating around the target, since each step
-		// moves a fixed amount rather than landing exactly on it.
 		if( Mathf.Abs( curAlpha - targetAlpha ) > 0.01f ) {
 			// Moves one full alpha unit per fadeTime seconds, so with fadeTime 0.5 a fade from 1
-			// to 0 takes about half a second.
-			curAlpha += Mathf.Sign( targetAlpha - curAlpha ) / fadeTime * Time.deltaTime;
+			// to 0 takes about half a second. The target is 0 or 1, so the clamp lands on it.
+			curAlpha = Mathf.Clamp01( curAlpha + Mathf.Sign( targetAlpha - curAlpha ) / fadeTime * Time.deltaTime );
 			noteLetter.SetAlpha( curAlpha );
 		}
 	}

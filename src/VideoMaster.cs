@@ -118,7 +118,7 @@ public class VideoMaster : StaticBehaviour<VideoMaster>
 				"        </style>\r\n" +
 			"    </head> \r\n" +
 			"    <body>\r\n" +
-				"        <iframe id='#vimeoFrame' src='//player.vimeo.com/video/" + vid.vimeoID + "/' width='100%' height='100%' webkitAllowFullScreen mozallowfullscreen allowFullScreen frameborder='0'></iframe>\r\n" +
+				"        <iframe id='vimeoFrame' src='//player.vimeo.com/video/" + vid.vimeoID + "/' width='100%' height='100%' webkitAllowFullScreen mozallowfullscreen allowFullScreen frameborder='0'></iframe>\r\n" +
 			"    </body>\r\n" +
   			"</html>";
 

@@ -20,7 +20,7 @@ public class WebServerTest : MonoBehaviour
         {
             string FormatToUse = "mp3-vbr";
             string SongName = "Au_Claire_140BPM";
-            base_url = base_url + FormatToUse + "/" + SongName;
+            base_url = base_url + FormatToUse + "/" + SongName + "/";
         }
         Debug.Log(base_url);
         LoadFileNames();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -338,6 +339,22 @@ public class BobbleTests : GameTest
         for (int i = 0; i < combo.numOfEachToTrigger; i++) combo.NoteFired(one);
         Do("wait 1");
         Assert.True(combo.comboActivated); // a level of one note: a combo of one
+    }
+
+    [Fact]
+    public void NotesAndLevelsSentAsTextTakeTheUnitsSpellingWhateverTheLocale()
+    {
+        Level(); // P1 has no flats, so black keys are sharps
+        var detector = UnityEngine.Object.FindObjectOfType<NoteDetector>();
+        string heard = null; float level = 0;
+        detector.NoteDetected += (n, c) => heard = n + " " + c.ToString(CultureInfo.InvariantCulture);
+        detector.NoiseDetected += l => level = l;
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a decimal comma
+        try { detector.OnNoteDetected("Db,4,12.5"); detector.OnVolumeEvent("-24.5,-98"); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Equal("CSharp4 12.5", heard);
+        Assert.Equal(0.75f, level);
     }
 
     [Fact]
