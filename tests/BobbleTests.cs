@@ -324,7 +324,7 @@ public class BobbleTests : GameTest
         Assert.False(combo.comboActivated);
         combo.NoteFired(ColourControl.colours[1]);
         Do("wait 0.3");
-        combo.NoteFired(ColourControl.colours[0]); // before the combo starts, 0.6 s after the third of each note
+        combo.NoteFired(ColourControl.colours[0]); // before the combo starts, which is 0.6 s after every note reached three
         Do("wait 0.7");
         Assert.True(combo.comboActivated);
         Assert.False(launcher.enabled);
