@@ -23,14 +23,13 @@ public static class AudioMixer
         // Starting at 1 and taking the minimum means the output is always mono. Only the first
         // channel of each source is mixed.
         int minChannels = 1;
-        // Despite the name, this keeps the lowest source rate, and every faster clip is resampled
-        // down to it.
-        int maxFrequency = int.MaxValue;
+        // The lowest source rate: every faster clip is resampled down to it.
+        int minFrequency = int.MaxValue;
 
         foreach (AudioClip clip in clips.Keys)
         {
             minChannels = Mathf.Min(clip.channels, minChannels);
-            maxFrequency = Mathf.Min(clip.frequency, maxFrequency);
+            minFrequency = Mathf.Min(clip.frequency, minFrequency);
         }
 
         List<float> destSamples = new List<float>();
@@ -43,20 +42,20 @@ public static class AudioMixer
             int samples;
             float[] srcSamples;
 
-            if (src.frequency > maxFrequency)
+            if (src.frequency > minFrequency)
             {
-                DebugExtras.Log("Resampling from " + src.frequency + " to " + maxFrequency);
+                DebugExtras.Log("Resampling from " + src.frequency + " to " + minFrequency);
                 WdlResampler resampler = new WdlResampler();
 
                 resampler.SetMode(true, 2, false, 64, 32);
                 resampler.SetFilterParms(0.6930f, 0.707f);
                 resampler.SetFeedMode(false);
 
-                resampler.SetRates(src.frequency, maxFrequency);
+                resampler.SetRates(src.frequency, minFrequency);
 
                 // The target length scales with the rate ratio, e.g. 88200 samples at 44100 Hz
                 // going to 22050 Hz gives 44100.
-                samples = (int)((float)src.samples * (float)maxFrequency / (float)src.frequency);
+                samples = (int)((float)src.samples * (float)minFrequency / (float)src.frequency);
 
                 float[] preBuffer;
                 int preBufferOffset;
@@ -119,7 +118,7 @@ public static class AudioMixer
                 "mixed",
                 destSamples.Count/minChannels,
                 minChannels,
-                maxFrequency,
+                minFrequency,
                 false,
                 false);
         destClip.SetData(destSamples.ToArray(), 0);
