@@ -55,7 +55,7 @@ public static class AudioMixer
 
                 // The target length scales with the rate ratio, e.g. 88200 samples at 44100 Hz
                 // going to 22050 Hz gives 44100.
-                samples = (int)((float)src.samples * (float)minFrequency / (float)src.frequency);
+                samples = (int)((float)src.samples * minFrequency / src.frequency);
 
                 float[] preBuffer;
                 int preBufferOffset;
