@@ -134,9 +134,7 @@ public class DaTunerTalker : BehaviourBase
 		// debug info
 		mInfoCountdownS = INFO_PERIOD_S;
 		
-		// This local goes into the useFftTrigger position of _Init. The hpFiltFreq argument is the
-		// literal 39.
-		int hpFiltFreq = 1;
+		int useFftTrigger = 1;
 		Debug.Log("DaTuner initializing with decimation of " + decimation + " for resultant FS of " + sampleRate/decimation + ".");
 		Debug.Log("Optimum refresh rate will be " + framesPerSec + "Hz");
 		
@@ -148,7 +146,7 @@ public class DaTunerTalker : BehaviourBase
 		if (mInitializedSampleRate != sampleRate)
 		{
 			Debug.Log("DaTuner initializing for a sample rate of " + sampleRate);
-			_Init(sampleRate, fftSize, decimation, oversampling, 550/*averagingMs*/, 39/*hpFiltFreq*/, 50/*averagingMinPercent*/, 50/*selectivityInCents*/, hpFiltFreq, 1000/*maxLatencyMs*/);
+			_Init(sampleRate, fftSize, decimation, oversampling, 550/*averagingMs*/, 39/*hpFiltFreq*/, 50/*averagingMinPercent*/, 50/*selectivityInCents*/, useFftTrigger, 1000/*maxLatencyMs*/);
 			mInitializedSampleRate = sampleRate;
 		}
 		else
