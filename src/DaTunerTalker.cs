@@ -124,7 +124,7 @@ public class DaTunerTalker : BehaviourBase
 
 		mAudioEventSize = fftSize * decimation / oversampling;
 		mAudioBuffer = new float[mAudioEventSize];
-		float framesPerSec = ((float)sampleRate)/((float)mAudioEventSize);
+		float framesPerSec = ((float)sampleRate)/mAudioEventSize;
 
 		float framePeriodS = 1f/framesPerSec;
 		// Polling at 90% of the frame period gives at least one poll per frame produced.

@@ -30,7 +30,7 @@ public class SpectrumGraph : BehaviourBase {
 	public void ShowSpectrum( float[] spectrum ) {
 		lineRenderer.SetVertexCount( spectrum.Length );
 		for( int i = 0; i < spectrum.Length; i++ ) {
-			lineRenderer.SetPosition( i, new Vector2( ( (float)i / (float)spectrum.Length ) * xSize, spectrum[i] * ySize ) );
+			lineRenderer.SetPosition( i, new Vector2( ( (float)i / spectrum.Length ) * xSize, spectrum[i] * ySize ) );
 		}
 	}
 }
