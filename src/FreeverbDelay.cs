@@ -207,8 +207,7 @@ public class FreeverbDelay : BehaviourBase
 			{
 				// Dry is scaled by 1 - mix, so the default 0.33 keeps 67% of the input under the
 				// wet signal.
-				float process = source[i+c] * dryMix + reverbWet;
-				source[i+c] = process;
+				source[i+c] = source[i+c] * dryMix + reverbWet;
 			}
 		}
 	}

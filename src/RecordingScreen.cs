@@ -353,8 +353,7 @@ public class RecordingScreen : BehaviourBase
 		}
 		confirmScreen.SetActive(true);
 		currentConfirmScreen = cst;
-		var _go = confirmScreen.transform.Find(currentConfirmScreen.ToString()).gameObject;
-		_go.SetActive(true);
+		confirmScreen.transform.Find(currentConfirmScreen.ToString()).gameObject.SetActive(true);
 	}
 	void HideConfirmScreen()
 	{
