@@ -145,14 +145,14 @@ public class FreeverbDelay : BehaviourBase
 			
 			#region process all pass buffers
 
-			for (int cnvBufferIdx = 0; cnvBufferIdx < buffersA.Length; ++cnvBufferIdx)
+			for (int allPassBufferIdx = 0; allPassBufferIdx < buffersA.Length; ++allPassBufferIdx)
 			{
-				if (++bufferIndicesA[cnvBufferIdx] == allPassTunings[cnvBufferIdx])
+				if (++bufferIndicesA[allPassBufferIdx] == allPassTunings[allPassBufferIdx])
 				{
-					bufferIndicesA[cnvBufferIdx] = 0;
+					bufferIndicesA[allPassBufferIdx] = 0;
 				}
 				
-				readSampA[cnvBufferIdx] = buffersA[cnvBufferIdx][bufferIndicesA[cnvBufferIdx]];
+				readSampA[allPassBufferIdx] = buffersA[allPassBufferIdx][bufferIndicesA[allPassBufferIdx]];
 			}
 
 			#endregion
