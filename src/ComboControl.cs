@@ -164,8 +164,7 @@ public class ComboControl : BehaviourBase {
         for (var i = 0; i < numComboNotes; i ++) {
             ColourControl.NoteColour nextComboNote; 
             do {
-                var curLevel2 = BobbleMaster.curLevel;
-                nextComboNote = ColourControl.GetNoteColour(curLevel2.notes.RandomElement());
+                nextComboNote = ColourControl.GetNoteColour(curLevel.notes.RandomElement());
             } while (comboNoteList.Contains(nextComboNote)); // we don't want the same note to be in the combo twice (yet)
             comboNoteList.Add(nextComboNote);
         }
