@@ -305,8 +305,7 @@ public class RhythmMaster : StaticBehaviour<RhythmMaster> {
         DebugExtras.Assert(!loading);
         loading = true;
 
-        AsyncOperation o = Application.LoadLevelAsync("rhythm");
-        yield return o;
+        yield return Application.LoadLevelAsync("rhythm");
         // Waits one extra frame after the scene finishes loading, so that its objects exist before
         // FindObjectOfType is called.
         yield return 0;
