@@ -32,7 +32,7 @@ public class StringPanel : FingeringPanel {
             }
 
             RectTransform rt = hi.rectTransform;
-            Vector2 apos = new Vector2(stringXs[fingerings[i].stringIndex - 1], positionYs[(int)fingerings[i].positionIndex]);
+            Vector2 apos = new Vector2(stringXs[fingerings[i].stringIndex - 1], positionYs[fingerings[i].positionIndex]);
             // Equal min and max anchors pin the highlight to one point; a zero anchoredPosition
             // places its pivot there.
             hi.rectTransform.anchorMax = apos;
