@@ -275,7 +275,7 @@ public class BobbleGrid : BehaviourBase
 	public void CheckGravity()
 	{
 		//Find all bobbles that are supported, and mark all supported bobbles around each of these
-		HashSet<Bobble> unsupportedBobbles = new HashSet<Bobble>();
+		HashSet<Bobble> connectedBobbles = new HashSet<Bobble>();
 		Queue<Bobble> supportedBobbles = new Queue<Bobble>();
 		// Loops over width, the full width of even row 0. BFS starts from top bobbles flagged
 		// supported.
@@ -285,20 +285,20 @@ public class BobbleGrid : BehaviourBase
 			if (topBobble && topBobble.supported)
 			{
 				supportedBobbles.Enqueue(topBobble);
-				unsupportedBobbles.Add(topBobble);
+				connectedBobbles.Add(topBobble);
 			}
 		}
 
 		while (supportedBobbles.Count > 0)
 		{
-			// The set named unsupportedBobbles actually collects the connected bobbles; everything
-			// outside it falls.
+			// connectedBobbles collects every bobble reached from the top; everything outside it
+			// falls.
 			List<Bobble> neighbours = GetNeighbours(supportedBobbles.Dequeue().coord);
 			foreach (Bobble b in neighbours)
 			{
-				if (!unsupportedBobbles.Contains(b))
+				if (!connectedBobbles.Contains(b))
 				{
-					unsupportedBobbles.Add(b);
+					connectedBobbles.Add(b);
 					supportedBobbles.Enqueue(b);
 				}
 			}
@@ -310,7 +310,7 @@ public class BobbleGrid : BehaviourBase
 			for (int c = 0; c < RowWidth(r); c++)
 			{
 				Bobble b = GetBobble(new int[]{r,c});
-				if (b && !unsupportedBobbles.Contains(b))
+				if (b && !connectedBobbles.Contains(b))
 				{
 					b.Drop(true);
 				}
