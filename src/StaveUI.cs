@@ -66,7 +66,7 @@ public class StaveUI : BehaviourBase
         DebugExtras.Log("Showing note on stave: " + noteValue + ", on clef " + clef);
         // Steps are whole-tone positions from the stave centre. For treble, 10 whole tones above
         // middle C gives 4, which needs no ledger lines.
-        int stepsFromCentreFloat = GetStepsFromCentre(noteValue, clef);
+        int stepsFromCentre = GetStepsFromCentre(noteValue, clef);
         foreach (Image curLine in extraLines)
         {
             Destroy(curLine.gameObject);
@@ -75,7 +75,7 @@ public class StaveUI : BehaviourBase
         // and never destroyed.
         extraLineTemplate.enabled = false;
         extraLines.Clear();
-        for (int i = 6; i <= Mathf.Abs(stepsFromCentreFloat); i += 2)
+        for (int i = 6; i <= Mathf.Abs(stepsFromCentre); i += 2)
         {
             Image newLine;
             if (i == 6)
@@ -92,11 +92,11 @@ public class StaveUI : BehaviourBase
             // Ledger lines are moved to first sibling so they draw behind the note.
             newLine.transform.SetAsFirstSibling();
             newLine.transform.localScale = Vector3.one;
-            newLine.transform.SetYPos(i * semiToneSpacing * Mathf.Sign(stepsFromCentreFloat), Space.Self);
+            newLine.transform.SetYPos(i * semiToneSpacing * Mathf.Sign(stepsFromCentre), Space.Self);
         }
 
-        DebugExtras.Log("Steps from centre of stave: " + stepsFromCentreFloat);
-        note.SetYPos(stepsFromCentreFloat * semiToneSpacing, Space.Self);
+        DebugExtras.Log("Steps from centre of stave: " + stepsFromCentre);
+        note.SetYPos(stepsFromCentre * semiToneSpacing, Space.Self);
         // Flat and sharp each move to the note's height. Natural notes hide both.
         switch (noteValue.value)
         {
@@ -105,7 +105,7 @@ public class StaveUI : BehaviourBase
             case NoteValue.GFlat:
             case NoteValue.AFlat:
             case NoteValue.BFlat:
-                flat.transform.SetYPos(stepsFromCentreFloat * semiToneSpacing, Space.Self);
+                flat.transform.SetYPos(stepsFromCentre * semiToneSpacing, Space.Self);
                 flat.enabled = true;
                 sharp.enabled = false;
                 break;
@@ -114,7 +114,7 @@ public class StaveUI : BehaviourBase
             case NoteValue.FSharp:
             case NoteValue.GSharp:
             case NoteValue.ASharp:
-                sharp.transform.SetYPos(stepsFromCentreFloat * semiToneSpacing, Space.Self);
+                sharp.transform.SetYPos(stepsFromCentre * semiToneSpacing, Space.Self);
                 sharp.enabled = true;
                 flat.enabled = false;
                 break;
