@@ -466,9 +466,9 @@ public class ObstacleSpawner : BehaviourBase {
     }
 
     public Note GetLastNote() {
-        for(int musicObject = atNote; musicObject >= 0; musicObject--) {
-            DebugExtras.Log("Checking for last note from " + musicObject);
-            Note lastNote = musicalObjects[musicObject].musicObj as Note;
+        for(int i = atNote; i >= 0; i--) {
+            DebugExtras.Log("Checking for last note from " + i);
+            Note lastNote = musicalObjects[i].musicObj as Note;
             if(lastNote)
                 return lastNote;
         }
