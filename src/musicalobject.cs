@@ -60,8 +60,8 @@ public abstract class MusicalObject : BehaviourBase {
         // one piece.
         if(length <= closestSprite.worldSize + 0.001f)
             return new PlatformSprite[] { closestSprite };
-        List<PlatformSprite> renderers = new List<PlatformSprite>();
-        renderers.Add(closestSprite);
+        List<PlatformSprite> pieces = new List<PlatformSprite>();
+        pieces.Add(closestSprite);
         float rendererPos = closestSprite.worldSize;
         length -= closestSprite.worldSize;
         // Each pass takes the largest piece that still fits, so with sizes 2 and 1 a length of 5
@@ -75,11 +75,11 @@ public abstract class MusicalObject : BehaviourBase {
             newRenderer.transform.parent = firstRenderer.transform.parent;
             newRenderer.sprite = closestSprite.sprites.RandomElement();
             newRenderer.transform.SetXPos(rendererPos + closestSprite.worldSize * 0.5f, Space.Self);
-            renderers.Add(closestSprite);
+            pieces.Add(closestSprite);
             rendererPos += closestSprite.worldSize;
             length -= closestSprite.worldSize;
         }
-        return renderers.ToArray();
+        return pieces.ToArray();
     }
 
     /// <summary>
