@@ -94,7 +94,7 @@ public class Carousel : BehaviourBase
 		// Slot i of n is centred at (i + 0.5) / n, e.g. n = 3 gives 1/6, 1/2, 5/6. Negative
 		// indices park off the left at -1/n; indices from n on park off the right at 1 + 1/n.
 		if(forIndex < 0) return new Vector2(-1f / showingAtOnce, 0f);
-		if(forIndex < showingAtOnce) return new Vector2(((float)forIndex + 0.5f) / showingAtOnce, 0f);	
+		if(forIndex < showingAtOnce) return new Vector2((forIndex + 0.5f) / showingAtOnce, 0f);	
 		return new Vector2(1f + 1f / showingAtOnce, 0f);	
 	}
 
@@ -124,7 +124,7 @@ public class Carousel : BehaviourBase
 		{
 			SetPos(item, GetLocalPos(counter + 1));
 			var itemToMove = item;
-			StartCoroutine(LerpVector((Vector3)item.anchorMin, GetLocalPos(counter), scrollTime, (v) => SetPos(itemToMove, v), null, false, MathUtils.Easer.Equations.CubicEaseOut));
+			StartCoroutine(LerpVector(item.anchorMin, GetLocalPos(counter), scrollTime, (v) => SetPos(itemToMove, v), null, false, MathUtils.Easer.Equations.CubicEaseOut));
 			counter++;
 		}
 
@@ -151,7 +151,7 @@ public class Carousel : BehaviourBase
 		{
 			var targ = GetLocalPos(showCounter);
 			var itemToMove = item;
-			StartCoroutine(LerpVector((Vector3)item.anchorMin, targ, scrollTime, (v) => SetPos(itemToMove, v), null, false, MathUtils.Easer.Equations.CubicEaseOut));
+			StartCoroutine(LerpVector(item.anchorMin, targ, scrollTime, (v) => SetPos(itemToMove, v), null, false, MathUtils.Easer.Equations.CubicEaseOut));
 			showCounter++;
 		}
 		leftButton.enabled = rightButton.enabled = false;
