@@ -92,12 +92,11 @@ public class MenuScroller : BehaviourBase
     {
         Vector2 startAnchor = toScroll.anchorMin;
         Vector2 anchorOffset = toScroll.anchorMax - toScroll.anchorMin;
-        Easer.Equations ease = easeType;
         StartCoroutine(LerpValue(fromX, toX, scrollTime, (x =>
         {
             toScroll.anchorMin = new Vector2(x, startAnchor.y);
             toScroll.anchorMax = toScroll.anchorMin + anchorOffset;
-        }), null, false, ease));
+        }), null, false, easeType));
     }
 
     private void ScrollRuin(ScrollGroup scrollGroup, bool isLeft)
