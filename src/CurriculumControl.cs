@@ -213,10 +213,10 @@ public class CurriculumControl : StaticBehaviour<CurriculumControl> {
 	/// The extra frame after loading lets the new scene's objects initialise before the unit is
 	/// handed over.
 	/// </summary>
-	IEnumerator LoadPitch( PitchUnit pitchLevel ) {
+	IEnumerator LoadPitch( PitchUnit pitchUnit ) {
 		yield return MenuMaster.LoadScene( pitchScene );
 		yield return null;
-		BobbleMaster.LoadUnit( pitchLevel );
+		BobbleMaster.LoadUnit( pitchUnit );
 	}
 
 	IEnumerator LoadEndlessPitch( EndlessPitchInfo endlessInfo ) {
