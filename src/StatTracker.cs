@@ -89,7 +89,6 @@ public abstract class StatTracker : StaticBehaviour<StatTracker>
 			
 			foreach(EventStat.EventAchievementThresholdInfo achievementInfo in eventStat.achievements)
 			{
-				string appleId = achievementInfo.achievementID;
 				string androidId = achievementInfo.androidAchievementID;
 
 				// Only the Android ID is used. Each call counts one occurrence toward every
@@ -106,7 +105,6 @@ public abstract class StatTracker : StaticBehaviour<StatTracker>
 		{
 			foreach(ValueStat.ValueAchievementThresholdInfo achievementInfo in valueStat.achievements)
 			{
-				string appleId = achievementInfo.achievementID;
 				string androidId = achievementInfo.androidAchievementID;
 
 				// Every threshold of this stat is compared against the current value on each call.
