@@ -53,9 +53,9 @@ public static class MenuScene
         services.AddComponent<PlayerControl>();
         signInHelper = services.AddComponent<SignInHelper>();
         var curriculum = services.AddComponent<CurriculumControl>();
-        curriculum.pitchScene = "bobble";
-        curriculum.rhythmScene = "rhythm";
-        curriculum.recorderScene = "recorder";
+        curriculum.pitchScene = BobbleScene.Name;
+        curriculum.rhythmScene = RhythmScene.Name;
+        curriculum.recorderScene = RecorderScene.Name;
         curriculum.curriculums = Enum.GetValues(typeof(Instrument)).Cast<Instrument>().Select(i => new CurriculumControl.CurriculumInfo {
             instrument = i, curriculum = Assets.Get<Curriculum>("Curriculum"),
             endlessPitchInfo = Assets.Get<EndlessPitchInfo>("EndlessPitch"), endlessRhythmInfo = Assets.Get<EndlessRhythmInfo>("EndlessRhythm") }).ToArray();
