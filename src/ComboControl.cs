@@ -180,8 +180,8 @@ public class ComboControl : BehaviourBase {
             }
         }
 
-        // Allows 4 seconds per note with a 10 second minimum: 4 notes gives 16s, 2 gives 10s.
-        totalComboTime = remainingComboTime = Mathf.Max(10, numComboNotes * 4);
+        // Allows 4 seconds per note with a baseTotalTimeout minimum: at 10s, 4 notes gives 16s, 2 gives 10s.
+        totalComboTime = remainingComboTime = Mathf.Max(baseTotalTimeout, numComboNotes * 4);
         comboTimeoutBar.SetXScale(1);
         panel.SetActive(true);
 
