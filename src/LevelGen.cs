@@ -148,7 +148,7 @@ public class LevelGen : BehaviourBase {
 		var existing = new List<Bobble>();
 		var distances = new List<float>();
 		var possibleColours = new List<Bobble.Colour>();
-		var notIncludedColours = new List<Bobble.Colour>();
+		var repeatColours = new List<Bobble.Colour>();
 
 		foreach( var note in ColourControl.notes ) {
 			var curColour = ColourControl.GetNoteColour( note );
@@ -161,16 +161,16 @@ public class LevelGen : BehaviourBase {
 			if( existing.Count == 0 ) {
 				possibleColours.Add( colour );
 			} else if( existing.Count < maxGroupSize ) {
-				notIncludedColours.Add( colour );
+				repeatColours.Add( colour );
 			}
 		}
 
-		if( notIncludedColours.Count > 0 || possibleColours.Count > 0 ) {
-			if( notIncludedColours.Count > 0 ) {
+		if( repeatColours.Count > 0 || possibleColours.Count > 0 ) {
+			if( repeatColours.Count > 0 ) {
 				// A repeat is forced when no fresh colour is available, otherwise taken with
 				// probability chanceOfRepeatColour.
 				if( possibleColours.Count == 0 || Random.value < chanceOfRepeatColour ) {
-					return notIncludedColours.RandomElement();
+					return repeatColours.RandomElement();
 				}
 			}
 			return possibleColours.RandomElement();
