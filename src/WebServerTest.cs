@@ -80,7 +80,7 @@ public class WebServerTest : MonoBehaviour
             float[] sampleData = new float[TrackData.audioClip.samples * TrackData.audioClip.channels];
             TrackData.audioClip.GetData(sampleData, 0);
             track.SetData(sampleData, 0);     
-            AddNewSlider(track);
+            PlayTrack(track);
         }
         else
         {
@@ -88,7 +88,7 @@ public class WebServerTest : MonoBehaviour
         }
     }
 
-    void AddNewSlider(AudioClip _track)
+    void PlayTrack(AudioClip _track)
     {
         audio.clip = _track;
         audio.Play();
